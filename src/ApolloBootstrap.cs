@@ -3,14 +3,12 @@ using Core.Analytics;
 using Core.Audio;
 using Core.Utils;
 using Kanga.Market;
-using Core.Input;
 using Core.Notifications;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 using Core.Localisation;
 using Core.Ads;
 using KangaRequests;
-using Kanga.Tutorial;
 using ApolloServerObjects;
 using UI;
 

@@ -15,7 +15,7 @@ public class ApolloProducts : Products
 
     public static string GetShipProduct(Type type)
     {
-        Core.IAP.IAPProducts products = ApolloGameSettingsManager.Instance.GetGameSettings().iapProducts;
+        ApolloServerObjects.ApolloGameSettings.IAPProducts products = ApolloGameSettingsManager.Instance.GetGameSettings().iapProducts;
         // Any Type value without a case returns null, so a new enum member needs its own case.
         switch (type)
         {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Analytics.Utils;
 using Core.Http;
-using Core.Event;
 
 /// <summary>
 /// Receives the attribution service's callbacks by method name, so the method names must stay
@@ -42,7 +40,7 @@ public class AppsFlyerTrackerCallbacks : Core.Utils.MonoSingleton<AppsFlyerTrack
             }
             // Built even when the status is missing, so the player handler always gets a call for
             // non-empty conversion data.
-            EvrarioObjects.Player.Acquisition acq = new EvrarioObjects.Player.Acquisition()
+            KangaObjects.Player.Acquisition acq = new KangaObjects.Player.Acquisition()
             {
                 status = afStatus,
                 campaign = campaign,

@@ -1,7 +1,7 @@
 using System.Collections;
 using Core.Localisation;
 using Core.Utils;
-using Evrario.Market;
+using Kanga.Market;
 using UnityEngine;
 using UnityEngine.UI;
 using ApolloServerObjects;

@@ -1,10 +1,9 @@
 using Core.Utils;
-using Evrario.Market;
+using Kanga.Market;
 using UnityEngine;
 using UnityEngine.UI;
 using ApolloServerObjects;
 using Core.Localisation;
-using Core.Timing;
 
 /// <summary>
 /// Shows and grants the coin amount set by adForCoinsAmount in gameplay settings.
@@ -30,6 +29,6 @@ public class CollectCoinWidget : BaseBehaviour
     {
         // The amount is read once in Start, so a later settings change is not reflected until the
         // widget restarts.
-        MonoSingleton<Evrario.MutationHistoryManager>.Instance.DoBankTransaction("coin", m_amountToCollect, "none");
+        MonoSingleton<MutationHistoryManager>.Instance.DoBankTransaction("coin", m_amountToCollect, "none");
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Core.Analytics;
-using Core.Analytics.Dispatcher;
 using Core.Audio;
 using Core.Utils;
 
@@ -329,6 +328,7 @@ public class Gameplay : MonoSingleton<Gameplay>
         // Parented to the planet so the blast follows it.
         NukeBlast nukeBlast = Instantiate(m_nukeBlastPrefab, m_currentPlanet.transform);
         nukeBlast.Init(m_user); 
+        nukeBlast.StartBlast();
     }
 
     public void RequestTimeScale(float scale)
@@ -399,7 +399,7 @@ public class Gameplay : MonoSingleton<Gameplay>
     /// </summary>
     public void KillEnemiesWithinRange(float rangeDegrees)
     {
-        for (int i = 0; i < m_enemies.Count; i++)
+        for (int i = m_enemies.Count - 1; i >= 0; i--)
         {
             Enemy enemy = m_enemies[i];
             Vector3 enemyVector = enemy.transform.position - m_currentPlanet.transform.position;

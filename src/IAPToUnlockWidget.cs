@@ -1,7 +1,6 @@
 using Core.Audio;
 using Core.Utils;
-using Evrario.Market;
-using EvrarioObjects;
+using Kanga.Market;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Apollo;
 using Core.Ads;
 using Core.Analytics;
 using Core.Audio;
@@ -120,7 +119,7 @@ public class PlanetRewardPopup : PopupBase
         if (result != AdsManager.VideoResult.Finished) return;
         MonoSingleton<AudioManager>.Instance.PlayOneShot(MENU_SELECT_SFX);
 
-        UI.Screen current = MonoSingleton<ScreenManager>.Instance.GetCurrentScreen();
+        UI.Screen current = MonoSingleton<UI.ScreenManager>.Instance.GetCurrentScreen();
         // The current screen is hidden before navigating and sending the reset event.
         current.gameObject.SetActive(false);
         PlanetSystem.CurrentInstance.NavigateDirect(m_planetIndex);

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Core.Analytics.Dispatcher;
+using Core.Analytics;
+using Param = Core.Analytics.Dispatcher.Param;
 using Core.Audio;
 using Core.Utils;
 using Core.XP;

@@ -1,4 +1,3 @@
-using Apollo;
 using Core.Ads;
 using Core.Localisation;
 using Core.Utils;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Apollo;
 using Core.Ads;
 using Core.Analytics;
 using Core.Audio;

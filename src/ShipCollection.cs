@@ -1,13 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
 using ApolloServerObjects;
-using Kanga.Utils;
 using KangaObjects;
 using Core.Events;
 using Core.Notifications;
 using System.Collections;
 using Kanga;
-using Kanga.Collections;
 using Kanga.Market;
 using Core.Utils;
 

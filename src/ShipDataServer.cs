@@ -43,7 +43,7 @@ public class ShipDataServer : BaseServer
             options.requestGroupId = GetRequestGroup();
             var cacheSearch = new CacheSearchCriteria();
             // Only cached objects of type ShipData count as a cache hit.
-            cacheSearch.type = typeof(ShipData);
+            cacheSearch.type = typeof(ApolloServerObjects.ShipData);
             cacheSearch.includeInServerResponse = false;
             ShipDataRequest.GetShips(
                 options,

@@ -6,13 +6,11 @@ using Core.Localisation;
 using Core.Utils;
 using Core.Ads;
 using Core.Events;
-using Facebook.Unity;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
-using EvrarioObjects;
-using Evrario.Market;
+using Kanga.Market;
 using Object = UnityEngine.Object;
 using ApolloServerObjects;
 

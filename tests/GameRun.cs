@@ -1,0 +1,63 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs the built game as a child process, as a player does: a fresh save folder, a fixed seed,
+    /// console commands on standard input; hands back what it printed.
+    /// </summary>
+    public class GameRun
+    {
+        public string DataDir { get; } = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        public string ServerData { get; set; }
+        public int ExitCode { get; private set; }
+
+        public GameRun()
+        {
+            Directory.CreateDirectory(DataDir);
+        }
+
+        public string Play(params string[] commands)
+        {
+            string dll = typeof(ApolloBootstrap).Assembly.Location;
+            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            info.Environment["GAME_DATA_DIR"] = DataDir;
+            info.Environment["GAME_SEED"] = "7";
+            if (ServerData != null)
+            {
+                info.Environment["GAME_SERVER_DATA"] = ServerData;
+            }
+            using (var process = Process.Start(info))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                process.StandardInput.Write(string.Join("\n", commands) + "\n");
+                process.StandardInput.Close();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                ExitCode = process.ExitCode;
+                return output + error.Result;
+            }
+        }
+
+        /// <summary>A copy of the stand-in server's data that a test may change.</summary>
+        public string CopyServerData()
+        {
+            string from = Path.Combine(AppContext.BaseDirectory, "stubs", "Server", "Data");
+            ServerData = Path.Combine(DataDir, "server");
+            Directory.CreateDirectory(ServerData);
+            foreach (string file in Directory.GetFiles(from))
+            {
+                File.Copy(file, Path.Combine(ServerData, Path.GetFileName(file)));
+            }
+            return ServerData;
+        }
+    }
+}
