@@ -73,10 +73,15 @@ public class PowerupBar : BaseBehaviour, IPointerDownHandler
     /// <summary>
     /// 0 to 1. Held down by the time charged over minPowerUpChargeTime, so it cannot fill faster.
     /// </summary>
+    internal static float GetCharge(float startCharge, float chargeSpeed, float minChargeTime, float chargeTime)
+    {
+        float charge = Mathf.Min(startCharge + chargeSpeed * chargeTime, 1f);
+        return Mathf.Min(charge, chargeTime / minChargeTime);
+    }
+
     private float GetCharge()
     {
-        float charge = Mathf.Min(m_startCharge + m_chargeSpeed * m_chargeTime, 1f);
-        return Mathf.Min(charge, m_chargeTime / m_minChargeTime);
+        return GetCharge(m_startCharge, m_chargeSpeed, m_minChargeTime, m_chargeTime);
     }
 
     protected override void Update()

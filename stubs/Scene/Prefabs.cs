@@ -15,12 +15,12 @@ namespace Scene
         /// </summary>
         private static readonly string[] CELL_EVENTS =
         {
-            "m_configureLocked +UnlockWidgets -UpgradeWidgets -SelectButton",
-            "m_configureUnlocked -UnlockWidgets +UpgradeWidgets +SelectButton",
+            "m_configureLocked +UnlockWidgets -UpgradeWidgets -SelectButton +PadlockObject",
+            "m_configureUnlocked -UnlockWidgets +UpgradeWidgets +SelectButton -PadlockObject",
             "m_configureCoinUnlock +CoinsToUnlockWidget +CoinsToUpgradeWidget -AdsToUnlockWidget -AdsToUpgradeWidget -IAPToUnlockWidget",
             "m_configureAdUnlock -CoinsToUnlockWidget -CoinsToUpgradeWidget +AdsToUnlockWidget +AdsToUpgradeWidget -IAPToUnlockWidget",
             "m_configureIAPUnlock -CoinsToUnlockWidget -CoinsToUpgradeWidget -AdsToUnlockWidget -AdsToUpgradeWidget +IAPToUnlockWidget",
-            "m_configureFullyUpgraded -UnlockWidgets -UpgradeWidgets -CoinsToUpgradeWidget -AdsToUpgradeWidget +FullyUpgraded +SelectButton"
+            "m_configureFullyUpgraded -UnlockWidgets -UpgradeWidgets -CoinsToUpgradeWidget -AdsToUpgradeWidget +FullyUpgraded +SelectButton -PadlockObject"
         };
 
         /// <summary>
@@ -53,6 +53,7 @@ namespace Scene
             Badge(map, new Notification(string.Empty, MapScreen.MAP));
             Wire(Child(start.gameObject, "ShipButton"), start, "PressedShip", "Ships");
             Wire(Child(start.gameObject, "SettingsButton"), start, "PressedSettings", "Settings");
+            Add<Quests.MissionWidget>(start.gameObject, "MissionWidget");
             return start;
         }
 
@@ -71,6 +72,7 @@ namespace Scene
             GameObject go = game.gameObject;
             Fill(game, "m_oneMoreChanceWidget");
             Get<PowerupBar>(game, "m_powerupBar").gameObject.SetActive(false);
+            Set(Get<PowerBar>(Get<PowerupBar>(game, "m_powerupBar"), "m_powerBar"), "fullColor", Color.white);
 
             GameObject ftueObject = Child(go, "FTUEWidget");
             FTUEWidget ftue = ftueObject.AddComponent<FTUEWidget>();
@@ -154,6 +156,11 @@ namespace Scene
             Set(cell, "m_nukePowerUp", s_ships.nukePowerup);
             Set(cell, "m_shieldPowerUp", s_ships.shieldPowerup);
             Fill(cell);
+            Get<GameObject>(cell, "m_padlockObject").AddComponent<ActiveSwitch>();
+            foreach (string bar in new[] { "m_startCharge", "m_chargeSpeed" })
+            {
+                Set(Get<PowerBar>(cell, bar), "fullColor", Color.white);
+            }
             Badge(Get<NotificationHolder>(cell, "m_shipNotification").gameObject);
             Badge(Get<NotificationHolder>(cell, "m_upgradeNotification").gameObject);
 

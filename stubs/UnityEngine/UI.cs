@@ -29,6 +29,7 @@ public class Selectable : UIBehaviour
 
 public class Button : Selectable
 {
+    [System.Serializable]
     public class ButtonClickedEvent : UnityEvent
     {
     }

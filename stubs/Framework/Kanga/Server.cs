@@ -188,7 +188,7 @@ namespace Kanga
                 }
                 return;
             }
-            CheckVersion((string)json["version"]);
+            m_updateAvailable |= IsUpdateAvailable((string)json["version"]);
             if (request.cacheToDisk)
             {
                 Directory.CreateDirectory(CacheFolder());
@@ -200,14 +200,11 @@ namespace Kanga
             }
         }
 
-        private void CheckVersion(string serverVersion)
+        internal bool IsUpdateAvailable(string serverVersion)
         {
             Version latest;
             Version current;
-            if (IsProjectVersion() && Version.TryParse(serverVersion, out latest) && Version.TryParse(Application.version, out current) && latest > current)
-            {
-                m_updateAvailable = true;
-            }
+            return IsProjectVersion() && Version.TryParse(serverVersion, out latest) && Version.TryParse(Application.version, out current) && latest > current;
         }
 
         private static string CacheFolder()
