@@ -112,14 +112,14 @@ public class RuntimeAnimatorController : Object
     public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
 }
 
-// Play records the state; nothing animates.
+// Nothing animates.
 public class Animator : Behaviour
 {
-    internal string m_state;
-
     public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-    public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => m_state = stateName;
+    public void Play(string stateName)
+    {
+    }
 }
 
 public class AudioClip : Object
@@ -134,7 +134,6 @@ public class AudioSource : Behaviour
 
     public AudioClip clip { get; set; }
     public bool loop { get; set; }
-    public float volume { get; set; } = 1f;
     public bool isPlaying => m_end >= 0.0 && clip != null && (loop || Time.s_time < m_end);
     public void Play() => m_end = Time.s_time + (clip == null ? 0f : clip.length);
     public void Stop() => m_end = -1.0;

@@ -5,8 +5,6 @@ using System.Reflection;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     [Serializable]
     class PersistentCall
     {
@@ -14,15 +12,12 @@ namespace UnityEngine.Events
         public string methodName;
     }
 
-    // Persistent listeners (wired as in a scene) are copied and remapped by Instantiate; runtime ones are not.
+    // Persistent listeners (wired as in a scene) are copied and remapped by Instantiate.
     [Serializable]
     public class UnityEvent
     {
         List<PersistentCall> m_calls = new List<PersistentCall>();
-        [NonSerialized] List<UnityAction> m_listeners = new List<UnityAction>();
 
-        public void AddListener(UnityAction call) => m_listeners.Add(call);
-        public void RemoveAllListeners() => m_listeners.Clear();
         internal void AddPersistentListener(Object target, string methodName) => m_calls.Add(new PersistentCall { target = target, methodName = methodName });
 
         public void Invoke()
@@ -33,7 +28,6 @@ namespace UnityEngine.Events
                 MethodInfo m = c.target.GetType().GetMethod(c.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
                 m.CreateDelegate<Action>(c.target)();
             }
-            foreach (UnityAction a in m_listeners.ToArray()) a();
         }
     }
 }

@@ -237,27 +237,25 @@ public static class EngineLoop
             {
                 co.m_wait = top.Current;
                 co.m_frame = Time.frameCount;
-                co.m_until = Clock(co.m_wait) + ((co.m_wait as YieldInstruction)?.m_seconds ?? 0f);
+                co.m_until = Time.s_time + ((co.m_wait as YieldInstruction)?.m_seconds ?? 0f);
                 return;
             }
         }
         co.m_done = true;
     }
 
-    // null, WaitForSeconds (scaled time), WaitForSecondsRealtime and Coroutine after Update; WaitForEndOfFrame at the end of the frame.
+    // null, WaitForSeconds (scaled time) and Coroutine after Update; WaitForEndOfFrame at the end of the frame.
     static void RunCoroutines(bool endOfFrame)
     {
         foreach (Coroutine co in s_coroutines.ToArray())
         {
             object w = co.m_wait;
             bool ready = w is WaitForEndOfFrame ? endOfFrame : !endOfFrame && (w is Coroutine other ? other.m_done
-                : Time.frameCount > co.m_frame && Clock(w) >= co.m_until - 1e-6);
+                : Time.frameCount > co.m_frame && Time.s_time >= co.m_until - 1e-6);
             if (ready) Advance(co);
         }
         s_coroutines.RemoveAll(c => c.m_done);
     }
-
-    static double Clock(object wait) => wait is WaitForSecondsRealtime ? Time.s_real : Time.s_time;
 }
 
 public class YieldInstruction
@@ -278,11 +276,6 @@ public sealed class Coroutine : YieldInstruction
 public sealed class WaitForSeconds : YieldInstruction
 {
     public WaitForSeconds(float seconds) => m_seconds = seconds;
-}
-
-public sealed class WaitForSecondsRealtime : YieldInstruction
-{
-    public WaitForSecondsRealtime(float time) => m_seconds = time;
 }
 
 public sealed class WaitForEndOfFrame : YieldInstruction

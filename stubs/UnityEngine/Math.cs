@@ -14,18 +14,11 @@ public static class Mathf
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-    public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
     public static float Clamp01(float value) => Clamp(value, 0f, 1f);
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
     public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-    public static float Sqrt(float f) => (float)Math.Sqrt(f);
-    public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
-    public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-44f);
     public static float MoveTowards(float current, float target, float maxDelta) => Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 }
 
@@ -36,16 +29,13 @@ public struct Vector2
 
     public Vector2(float x, float y) => (this.x, this.y) = (x, y);
 
-    public static Vector2 zero => new Vector2(0f, 0f);
     public float magnitude => (float)Math.Sqrt(x * x + y * y);
-    public Vector2 normalized => magnitude > 1e-5f ? this / magnitude : zero;
 
     public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
     public static float SignedAngle(Vector2 from, Vector2 to) => Vector3.Angle(from, to) * Mathf.Sign(from.x * to.y - from.y * to.x);
     public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
     public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
     public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
     public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
@@ -77,7 +67,6 @@ public struct Vector3
     public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-    public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
 
     public static float Angle(Vector3 from, Vector3 to)
     {
@@ -105,7 +94,6 @@ public struct Vector3
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator *(float d, Vector3 a) => a * d;
     public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-    public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
 }
 
 [Serializable]
@@ -156,8 +144,6 @@ public struct Quaternion
     static Vector3 Degrees(float x, float y, float z) => new Vector3(Wrap(x), Wrap(y), Wrap(z));
     static float Wrap(float radians) => (radians * Mathf.Rad2Deg % 360f + 360f) % 360f;
 
-    public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
     public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
     {
         Quaternion q = FromToRotation(Vector3.forward, forward);
@@ -175,15 +161,14 @@ public struct Quaternion
     }
 }
 
-// Built by Transform.localToWorldMatrix from the world images of the axes and the origin.
+// Built by Transform.localToWorldMatrix from the world images of the axes.
 public struct Matrix4x4
 {
-    readonly Vector3 m_x, m_y, m_z, m_t;
+    readonly Vector3 m_x, m_y, m_z;
 
-    internal Matrix4x4(Vector3 x, Vector3 y, Vector3 z, Vector3 t) => (m_x, m_y, m_z, m_t) = (x, y, z, t);
+    internal Matrix4x4(Vector3 x, Vector3 y, Vector3 z) => (m_x, m_y, m_z) = (x, y, z);
 
     public Vector3 MultiplyVector(Vector3 v) => m_x * v.x + m_y * v.y + m_z * v.z;
-    public Vector3 MultiplyPoint3x4(Vector3 p) => MultiplyVector(p) + m_t;
 }
 
 [Serializable]
@@ -191,11 +176,9 @@ public struct Color
 {
     public float r, g, b, a;
 
-    public Color(float r, float g, float b, float a = 1f) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
+    public Color(float r, float g, float b) => (this.r, this.g, this.b, a) = (r, g, b, 1f);
 
     public static Color white => new Color(1f, 1f, 1f);
-    public static Color black => new Color(0f, 0f, 0f);
-    public static Color clear => new Color(0f, 0f, 0f, 0f);
 }
 
 [Serializable]
@@ -211,8 +194,6 @@ public class RectOffset
 {
     public int left { get; set; }
     public int right { get; set; }
-    public int top { get; set; }
-    public int bottom { get; set; }
 }
 
 // Seeded from the environment variable GAME_SEED when set, so a run can be repeated.
@@ -241,10 +222,6 @@ public class AnimationCurve
 
     public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
 
-    public AnimationCurve() : this(new Keyframe[0])
-    {
-    }
-
     // In time order.
     public Keyframe[] keys { get => (Keyframe[])m_keys.Clone(); set => m_keys = (Keyframe[])value.Clone(); }
 
@@ -256,7 +233,4 @@ public class AnimationCurve
         if (i == 0) return k[0].value;
         return k[i - 1].value + (k[i].value - k[i - 1].value) * (time - k[i - 1].time) / (k[i].time - k[i - 1].time);
     }
-
-    public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-    public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => Linear(timeStart, valueStart, timeEnd, valueEnd);
 }

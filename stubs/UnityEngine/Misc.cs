@@ -13,10 +13,8 @@ public static class Time
     internal static bool s_inFixed;
 
     public static float timeScale { get; set; } = 1f;
-    public static float fixedDeltaTime { get; set; } = 0.02f;
+    public static float fixedDeltaTime => 0.02f;
     public static float deltaTime => s_inFixed ? fixedDeltaTime : FRAME * timeScale;
-    public static float unscaledDeltaTime => FRAME;
-    public static float time => (float)s_time;
     public static float realtimeSinceStartup => (float)s_real;
     public static int frameCount { get; private set; }
 
@@ -30,7 +28,6 @@ public static class Time
 
 public enum KeyCode
 {
-    None = 0,
     Escape = 27
 }
 
@@ -61,7 +58,6 @@ public static class Screen
 public enum NetworkReachability
 {
     NotReachable,
-    ReachableViaCarrierDataNetwork,
     ReachableViaLocalAreaNetwork
 }
 
@@ -86,7 +82,7 @@ public static class Application
     }
 }
 
-// One JSON file in persistentDataPath, written on every change. Ints are kept as long and floats as double, as JSON reads them back.
+// One JSON file in persistentDataPath, written on every change. Ints are kept as long, as JSON reads them back.
 public static class PlayerPrefs
 {
     static Dictionary<string, object> s_prefs;
@@ -94,13 +90,9 @@ public static class PlayerPrefs
     static Dictionary<string, object> Prefs => s_prefs ??= File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)) : new Dictionary<string, object>();
 
     public static int GetInt(string key, int defaultValue = 0) => Prefs.GetValueOrDefault(key) is long v ? (int)v : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0f) => Prefs.GetValueOrDefault(key) is double v ? (float)v : defaultValue;
     public static string GetString(string key, string defaultValue = "") => Prefs.GetValueOrDefault(key) as string ?? defaultValue;
-    public static bool HasKey(string key) => Prefs.ContainsKey(key);
     public static void SetInt(string key, int value) => Set(key, (long)value);
-    public static void SetFloat(string key, float value) => Set(key, (double)value);
     public static void SetString(string key, string value) => Set(key, value);
-    public static void DeleteKey(string key) => Set(key, null);
     public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Prefs));
 
     static void Set(string key, object value)
@@ -121,17 +113,8 @@ public static class Resources
     public static T Load<T>(string path) where T : Object => Load(path) is GameObject go && typeof(Component).IsAssignableFrom(typeof(T)) ? go.GetComponent<T>() : Load(path) as T;
 }
 
-// Log and LogWarning print nothing; errors go to stderr.
 public static class Debug
 {
-    public static void Log(object message)
-    {
-    }
-
-    public static void LogWarning(object message)
-    {
-    }
-
     public static void LogError(object message) => Console.Error.WriteLine(message);
     public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
 }

@@ -29,11 +29,9 @@ public class Object
     static bool IsNull(Object o) => o is null || o.m_destroyed;
     public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
     public static bool operator !=(Object a, Object b) => !(a == b);
-    public static implicit operator bool(Object o) => !IsNull(o);
     public override bool Equals(object other) => other is null ? m_destroyed : ReferenceEquals(this, other);
     public override int GetHashCode() => m_id;
 
-    public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, true, null, default);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, default);
     public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, default);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, false, position, rotation);
@@ -108,7 +106,7 @@ public sealed class GameObject : Object
     public T GetComponent<T>() => Array.Find(GetComponents<T>(), c => true);
     public Component GetComponent(Type type) => m_components.Find(type.IsInstanceOfType);
     public T[] GetComponents<T>() => m_components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
-    public T GetComponentInChildren<T>(bool includeInactive = false) => Array.Find(GetComponentsInChildren<T>(includeInactive), c => true);
+    public T GetComponentInChildren<T>() => Array.Find(GetComponentsInChildren<T>(), c => true);
 
     public T[] GetComponentsInChildren<T>(bool includeInactive = false)
     {
@@ -146,7 +144,6 @@ public sealed class GameObject : Object
         foreach (Component c in m_components.ToArray()) EngineLoop.Send(c, methodName, value);
     }
 
-    public static GameObject Find(string name) => EngineLoop.Objects(true).Find(g => g.m_name == name);
     public static GameObject[] FindGameObjectsWithTag(string tag) => EngineLoop.Objects(true).FindAll(g => g.tag == tag).ToArray();
 }
 
@@ -157,13 +154,11 @@ public class Component : Object
 
     public GameObject gameObject => m_gameObject;
     public Transform transform => m_gameObject.m_transform;
-    public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
     internal virtual bool IsEnabled => true;
 
     public T GetComponent<T>() => m_gameObject.GetComponent<T>();
     public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-    public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
+    public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
 }
 
 public class Behaviour : Component
@@ -191,11 +186,6 @@ public class MonoBehaviour : Behaviour
 {
     public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
     public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
-
-    public void StopCoroutine(Coroutine routine)
-    {
-        if (routine is not null) routine.m_done = true;
-    }
 }
 
 public class ScriptableObject : Object

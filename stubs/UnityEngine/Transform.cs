@@ -18,12 +18,10 @@ public class Transform : Component, IEnumerable
     public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
     public Vector3 position { get => TransformPoint(Vector3.zero); set => m_localPosition = m_parent is null ? value : m_parent.InverseTransformPoint(value); }
     public Quaternion rotation { get => m_parent is null ? m_localRotation : m_parent.rotation * m_localRotation; set => m_localRotation = m_parent is null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 lossyScale => m_parent is null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
     public Vector3 forward => rotation * Vector3.forward;
     public Vector3 up => rotation * Vector3.up;
-    public Vector3 right => rotation * Vector3.right;
-    public Matrix4x4 localToWorldMatrix => new Matrix4x4(TransformPoint(Vector3.right) - position, TransformPoint(Vector3.up) - position, TransformPoint(Vector3.forward) - position, position);
+    public Matrix4x4 localToWorldMatrix => new Matrix4x4(TransformPoint(Vector3.right) - position, TransformPoint(Vector3.up) - position, TransformPoint(Vector3.forward) - position);
 
     public Vector3 TransformPoint(Vector3 p)
     {
@@ -39,20 +37,14 @@ public class Transform : Component, IEnumerable
 
     static Vector3 Inverse(Vector3 s) => new Vector3(s.x == 0f ? 0f : 1f / s.x, s.y == 0f ? 0f : 1f / s.y, s.z == 0f ? 0f : 1f / s.z);
 
-    public void Translate(Vector3 translation) => position += rotation * translation;
-
     // Local space, Euler degrees.
     public void Rotate(Vector3 eulers) => m_localRotation = m_localRotation * Quaternion.Euler(eulers);
     public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
-    public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
-    public void LookAt(Transform target) => LookAt(target.position);
 
-    public Transform parent { get => m_parent; set => SetParent(value, true); }
+    public Transform parent => m_parent;
     public int childCount => m_children.Count;
     public Transform GetChild(int index) => m_children[index];
     public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
-
-    public void SetParent(Transform p) => SetParent(p, true);
 
     public void SetParent(Transform p, bool worldPositionStays)
     {
@@ -89,22 +81,13 @@ public class Transform : Component, IEnumerable
         Detach();
         Attach(m_parent);
     }
-
-    // Direct children by name; "a/b" walks down.
-    public Transform Find(string n)
-    {
-        Transform t = this;
-        foreach (string part in n.Split('/')) t = t?.m_children.Find(c => c.m_gameObject.m_name == part);
-        return t;
-    }
 }
 
 public class RectTransform : Transform
 {
     public enum Axis
     {
-        Horizontal,
-        Vertical
+        Horizontal
     }
 
     public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
@@ -116,5 +99,5 @@ public class RectTransform : Transform
     // The local position's x and y, as with anchors at the parent's centre.
     public Vector2 anchoredPosition { get => m_localPosition; set => m_localPosition = new Vector3(value.x, value.y, m_localPosition.z); }
 
-    public void SetSizeWithCurrentAnchors(Axis axis, float size) => sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
+    public void SetSizeWithCurrentAnchors(Axis axis, float size) => sizeDelta = new Vector2(size, sizeDelta.y);
 }

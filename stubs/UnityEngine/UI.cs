@@ -19,7 +19,6 @@ public class Text : Graphic
 public class Image : Graphic
 {
     public Sprite sprite { get; set; }
-    public float fillAmount { get; set; } = 1f;
 }
 
 public class Selectable : UIBehaviour

@@ -9,9 +9,6 @@ namespace Core
     {
         protected List<Action> m_initList;
 
-        /// <summary>
-        /// Runs from Awake: counts the boot, then the steps in this order, then whatever AmmendInitList added.
-        /// </summary>
         protected override void Init()
         {
             MonoSingleton<UseStatsManager>.Instance.Touch();

@@ -1,4 +1,4 @@
-// Stand-in for the framework's RateAppManager: remembers on which screen a rate-app prompt may appear (nothing prompts).
+// Stand-in for the framework's RateAppManager: is told on which screen a rate-app prompt may appear (nothing prompts).
 using Core.Utils;
 
 namespace Core
@@ -8,11 +8,8 @@ namespace Core
         /// <summary>
         /// A value of the game's own screen id enum, which the framework does not know.
         /// </summary>
-        private object m_popupScreen;
-
         public void SetPopupScreen(object screen)
         {
-            m_popupScreen = screen;
         }
     }
 }

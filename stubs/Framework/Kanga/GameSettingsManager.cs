@@ -32,9 +32,6 @@ namespace Kanga
             m_gameSettings = new GameSettings();
         }
 
-        /// <summary>
-        /// Only a document of the settings object's own type replaces it.
-        /// </summary>
         private void SettingsFetched(ResponseObjectHandler objHandler)
         {
             foreach (string key in objHandler.GetOrder())

@@ -225,9 +225,6 @@ namespace Kanga
             return found;
         }
 
-        /// <summary>
-        /// Builds the reply's documents by their type key; with a type given, keeps only those of it.
-        /// </summary>
         private static ResponseObjectHandler ReadObjects(JObject reply, Type type, ResponseObjectHandler into = null)
         {
             ResponseObjectHandler handler = into ?? new ResponseObjectHandler();

@@ -104,9 +104,6 @@ namespace Kanga
             s_types[typeKey] = typeof(T);
         }
 
-        /// <summary>
-        /// Null for a type key nothing registered.
-        /// </summary>
         internal static ServerObjectBase Create(string typeKey, JObject json)
         {
             Type type;

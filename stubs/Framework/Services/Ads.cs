@@ -14,8 +14,7 @@ namespace Core.Ads
         {
             Finished,
             Failed,
-            FailedNoInternet,
-            Skipped
+            FailedNoInternet
         }
 
         public const float REWARDED_VIDEO_SECONDS = 3f;

@@ -28,11 +28,6 @@ namespace Core.Events
         {
             if (InterstitialAdShown != null) InterstitialAdShown();
         }
-
-        public static void SendCrossPromotionAdShownEvent()
-        {
-            if (CrossPromotionAdShown != null) CrossPromotionAdShown();
-        }
     }
 
     public static class InventoryEvents

@@ -28,12 +28,10 @@ namespace Kanga.Market
 
     public class Product
     {
-        public string id;
         public string localizedPrice;
 
-        public Product(string id, string localizedPrice)
+        public Product(string localizedPrice)
         {
-            this.id = id;
             this.localizedPrice = localizedPrice;
         }
     }
@@ -44,8 +42,7 @@ namespace Kanga.Market
         {
             SUCCESS,
             CANCELLED,
-            CANNOT_AFFORD,
-            FAILED
+            CANNOT_AFFORD
         }
 
         private const string PURCHASED_KEY = "store_purchased";
@@ -78,15 +75,15 @@ namespace Kanga.Market
             }
             if (m_products != null && id == m_products.GetNoAdsProduct())
             {
-                return new Product(id, NO_ADS_PRICE);
+                return new Product(NO_ADS_PRICE);
             }
             if (id == iapProducts.ship1ProductID)
             {
-                return new Product(id, SHIP_ONE_PRICE);
+                return new Product(SHIP_ONE_PRICE);
             }
             if (id == iapProducts.ship2ProductID)
             {
-                return new Product(id, SHIP_TWO_PRICE);
+                return new Product(SHIP_TWO_PRICE);
             }
             return null;
         }

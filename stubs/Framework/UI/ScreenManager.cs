@@ -38,9 +38,6 @@ namespace UI
             return m_currentScreen;
         }
 
-        /// <summary>
-        /// Destroys the current screen and shows a copy of the prefab in its place.
-        /// </summary>
         public Screen ReplaceScreen(Screen prefab)
         {
             if (m_currentScreen != null)

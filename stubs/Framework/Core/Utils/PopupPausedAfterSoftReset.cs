@@ -9,9 +9,6 @@ namespace Core.Utils
 
         private static PopupPausedAfterSoftReset s_shown;
 
-        /// <summary>
-        /// Shows the popup unless it is already up, and stops game time until it closes.
-        /// </summary>
         public static void TryToShow()
         {
             if (s_shown != null)

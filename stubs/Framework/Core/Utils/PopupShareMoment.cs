@@ -1,15 +1,12 @@
-// Stand-in for the framework's PopupShareMoment: keeps the latest captured moment for sharing.
+// Stand-in for the framework's PopupShareMoment: is handed the latest captured moment (nothing is shared).
 using UnityEngine;
 
 namespace Core.Utils
 {
     public class PopupShareMoment : PopupBase
     {
-        private static Texture2D s_screenShot;
-
         public static void SetScreenShot(Texture2D screenShot)
         {
-            s_screenShot = screenShot;
         }
     }
 }
