@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Newtonsoft.Json.Linq;
 
 namespace Game.Tests
 {
@@ -58,6 +59,15 @@ namespace Game.Tests
                 File.Copy(file, Path.Combine(ServerData, Path.GetFileName(file)));
             }
             return ServerData;
+        }
+
+        /// <summary>Changes one JSON file of this run's copy of the server's data.</summary>
+        public void EditServerData(string file, Action<JToken> edit)
+        {
+            string path = Path.Combine(ServerData ?? CopyServerData(), file);
+            JToken json = JToken.Parse(File.ReadAllText(path));
+            edit(json);
+            File.WriteAllText(path, json.ToString());
         }
     }
 }

@@ -13,19 +13,11 @@ namespace Game.Tests
     /// <summary>Issue 3: the game's data comes from the stand-in server.</summary>
     public class ServerTests
     {
-        private static void Edit(GameRun run, string file, System.Action<JToken> edit)
-        {
-            string path = Path.Combine(run.ServerData ?? run.CopyServerData(), file);
-            var json = JToken.Parse(File.ReadAllText(path));
-            edit(json);
-            File.WriteAllText(path, json.ToString());
-        }
-
         [Fact]
         public void ServerSettingsChangeTheGame()
         {
             var run = new GameRun();
-            Edit(run, "game.json", json => json["gameplaySettings"]["adForCoinsAmount"] = 35);
+            run.EditServerData("game.json", json => json["gameplaySettings"]["adForCoinsAmount"] = 35);
             run.Play("wait 0.1");
             string output = run.Play("wait 0.1", "tap StartScreen.PressedShip", "wait 0.5", "show");
 
@@ -36,7 +28,7 @@ namespace Game.Tests
         public void RocketsAreCachedAndTheCacheAnswersOnTheNextBoot()
         {
             var run = new GameRun();
-            Edit(run, "apollo_rocket.json", json => json[0]["stats_by_level"][1]["upgrade_costs"][0]["value"] = 77);
+            run.EditServerData("apollo_rocket.json", json => json[0]["stats_by_level"][1]["upgrade_costs"][0]["value"] = 77);
             run.Play("wait 0.1");
             // The fresh reply names no rocket: the shop's rockets can only come from the cache.
             File.WriteAllText(Path.Combine(run.ServerData, "apollo_rocket.json"), "[]");
@@ -62,7 +54,7 @@ namespace Game.Tests
         public void ANewerServerVersionForcesAnUpdateThatBackCannotClose()
         {
             var run = new GameRun();
-            Edit(run, "version.json", json => json["version"] = "1.0.7");
+            run.EditServerData("version.json", json => json["version"] = "1.0.7");
             string output = run.Play("wait 0.2", "tap PopupForceUpgrade.OnUpgradePressed", "back", "wait 0.2", "show");
 
             Assert.Contains("[analytics] forced_upgrade_popup", output);

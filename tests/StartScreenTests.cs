@@ -13,14 +13,6 @@ namespace Game.Tests
     /// <summary>Issues 7 and 10: the start screen's buttons and the platform callbacks.</summary>
     public class StartScreenTests
     {
-        private static void Edit(GameRun run, System.Action<JToken> edit)
-        {
-            string path = Path.Combine(run.ServerData ?? run.CopyServerData(), "game.json");
-            JToken json = JToken.Parse(File.ReadAllText(path));
-            edit(json);
-            File.WriteAllText(path, json.ToString());
-        }
-
         private const string S = "tap StartScreen.";
 
         private static void Save(GameRun run, string key, int value)
@@ -37,7 +29,7 @@ namespace Game.Tests
         public void TapToPlayShowsOneInterstitialAndStartsARun()
         {
             var run = new GameRun();
-            Edit(run, json => json["adSettings"]["interstitialGlobalCoolDown"] = -1);
+            run.EditServerData("game.json", json => json["adSettings"]["interstitialGlobalCoolDown"] = -1);
             run.Play("wait 0.1");
             string output = run.Play("wait 31", S + "TapAnywherePressed", S + "TapAnywherePressed", "wait 1", "show");
 
@@ -62,7 +54,7 @@ namespace Game.Tests
         public void FreePrizeIsFreeFirstThenAfterAVideoAndCountsDown()
         {
             var run = new GameRun();
-            Edit(run, json => json["gameplaySettings"]["freeAsteriodPrize"] = false);
+            run.EditServerData("game.json", json => json["gameplaySettings"]["freeAsteriodPrize"] = false);
             run.Play("wait 0.1");
             Save(run, "free_prizes_to_show", 2);
             string output = run.Play("wait 0.1", S + "OnFreePrizeButtonPressed", "wait 3", "show",
@@ -131,7 +123,7 @@ namespace Game.Tests
         {
             string output = new GameRun().Play("wait 0.1", "pause", "resume");
             var bare = new GameRun();
-            Edit(bare, json => json["pushNotificationInfos"].Parent.Remove());
+            bare.EditServerData("game.json", json => json["pushNotificationInfos"].Parent.Remove());
             string none = bare.Play("wait 0.1", "pause", "resume");
 
             Assert.Contains("> pause\n[device] notification scheduled in 86400000 ms: The missiles are waiting - ", output);
@@ -144,7 +136,7 @@ namespace Game.Tests
         public void StoreProductsComeFromTheSettings()
         {
             var run = new GameRun();
-            Edit(run, json => json["iapProducts"] = JObject.Parse("{\"noAdsProductID\":\"remove_ads\",\"ship1ProductID\":\"nova\"}"));
+            run.EditServerData("game.json", json => json["iapProducts"] = JObject.Parse("{\"noAdsProductID\":\"remove_ads\",\"ship1ProductID\":\"nova\"}"));
             run.Play("wait 0.1");
             string output = run.Play("wait 0.1", S + "OnNoAdsPressed", S + "PressedShip", "wait 1",
                 "tap IAPToUnlockWidget.OnIAPUnlockPressed", "show");
