@@ -9,7 +9,6 @@ using UnityEngine.UI;
 /// </summary>
 public class AdsToUnlockWidget : BaseBehaviour
 {
-    private const string AD_WATCH = "ad_watch";
     private const string ADS_WATCHED_KEY = "ship_ads_watched_";
 
     [SerializeField]
@@ -33,14 +32,13 @@ public class AdsToUnlockWidget : BaseBehaviour
 
     private void OnAdFinished(AdsManager.VideoResult result)
     {
-        var cost = m_ship.nextUpgradeCost;
-        if (result != AdsManager.VideoResult.Finished || cost == null || cost.relatedObjectType != AD_WATCH)
+        if (result != AdsManager.VideoResult.Finished)
         {
             return;
         }
 
         int watched = SaveDataManager.GetInt(ADS_WATCHED_KEY + m_ship.code) + 1;
-        if (watched < cost.value)
+        if (watched < m_ship.nextUpgradeCost.value)
         {
             SaveDataManager.SetInt(ADS_WATCHED_KEY + m_ship.code, watched);
             Configure(m_ship, m_callback);

@@ -9,8 +9,6 @@ using UnityEngine.UI;
 /// </summary>
 public class CoinsToUnlockWidget : BaseBehaviour
 {
-    private const string CURRENCY = "currency";
-
     [SerializeField]
     private Text m_costText;
 
@@ -27,7 +25,7 @@ public class CoinsToUnlockWidget : BaseBehaviour
     public void OnUnlockPressed()
     {
         var cost = m_ship.nextUpgradeCost;
-        if (cost == null || cost.relatedObjectType != CURRENCY || MonoSingleton<BankManager>.Instance.GetCurrencyBalance("coin") < cost.value)
+        if (MonoSingleton<BankManager>.Instance.GetCurrencyBalance("coin") < cost.value)
         {
             return;
         }

@@ -8,15 +8,12 @@ using UnityEngine;
 /// </summary>
 public class MapCamera : BaseBehaviour
 {
-    [SerializeField]
-    private float m_planetDistance = 10f;
+    private const float PLANET_DISTANCE = 10f;
     /// <summary>
     /// MapScreen measures its drag ratio 21 units in front of the camera, on the map plane.
     /// </summary>
-    [SerializeField]
-    private float m_mapDistance = 21f;
-    [SerializeField]
-    private float m_flightTime = 1f;
+    private const float MAP_DISTANCE = 21f;
+    private const float FLIGHT_TIME = 1f;
 
     protected override void Awake()
     {
@@ -30,7 +27,7 @@ public class MapCamera : BaseBehaviour
     {
         base.Start();
         // Boots looking at the saved planet. PlanetSystem places it on its slot, built in Awake.
-        transform.position = ViewOf(PlanetSystem.CurrentInstance.GetPlanetPosition(SaveDataManager.GetInt("currentPlanet")), m_planetDistance);
+        transform.position = ViewOf(PlanetSystem.CurrentInstance.GetPlanetPosition(SaveDataManager.GetInt("currentPlanet")), PLANET_DISTANCE);
     }
 
     protected override void OnDestroy()
@@ -43,12 +40,12 @@ public class MapCamera : BaseBehaviour
 
     private void NavigateToMap(Planet fromPlanet)
     {
-        Fly(ViewOf(fromPlanet.transform.position, m_mapDistance), GameEvents.SendNavigateToMapFinishedEvent);
+        StartCoroutine(Fly(ViewOf(fromPlanet.transform.position, MAP_DISTANCE), GameEvents.SendNavigateToMapFinishedEvent));
     }
 
     private void NavigateToPlanet(Planet planet)
     {
-        Fly(ViewOf(planet.transform.position, m_planetDistance), GameEvents.SendNavigateToPlanetFinishedEvent);
+        StartCoroutine(Fly(ViewOf(planet.transform.position, PLANET_DISTANCE), GameEvents.SendNavigateToPlanetFinishedEvent));
     }
 
     /// <summary>
@@ -65,18 +62,12 @@ public class MapCamera : BaseBehaviour
         return position - transform.forward * distance;
     }
 
-    private void Fly(Vector3 target, System.Action finished)
-    {
-        StopAllCoroutines();
-        StartCoroutine(FlyCoroutine(target, finished));
-    }
-
-    private IEnumerator FlyCoroutine(Vector3 target, System.Action finished)
+    private IEnumerator Fly(Vector3 target, System.Action finished)
     {
         Vector3 start = transform.position;
-        for (float timer = 0f; timer < m_flightTime; timer += Time.deltaTime)
+        for (float timer = 0f; timer < FLIGHT_TIME; timer += Time.deltaTime)
         {
-            transform.position = Vector3.Lerp(start, target, timer / m_flightTime);
+            transform.position = Vector3.Lerp(start, target, timer / FLIGHT_TIME);
             yield return null;
         }
         transform.position = target;

@@ -93,15 +93,10 @@ public class PowerupBar : BaseBehaviour, IPointerDownHandler
         m_powerBar.Configure(GetCharge());
     }
 
-    public void OnPointerDown(PointerEventData eventData)
-    {
-        OnPowerupPressed();
-    }
-
     /// <summary>
     /// Does nothing before the bar is full or while the run is over.
     /// </summary>
-    public void OnPowerupPressed()
+    public void OnPointerDown(PointerEventData eventData)
     {
         if (!m_running || GetCharge() < 1f)
         {

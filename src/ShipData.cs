@@ -36,7 +36,7 @@ public class ShipData : ScriptableObject
 
     public string upgradeID
     {
-        get { return serverData == null ? null : serverData.upgradeInventoryItemCode; }
+        get { return serverData.upgradeInventoryItemCode; }
     }
 
     public string iapCode
@@ -52,7 +52,7 @@ public class ShipData : ScriptableObject
 
     public int maxUpgradeLevel
     {
-        get { return serverData == null ? 0 : serverData.statsByLevel.Length; }
+        get { return serverData.statsByLevel.Length; }
     }
 
     public bool isLocked
@@ -103,6 +103,6 @@ public class ShipData : ScriptableObject
     private UpgradeCost FirstCost(int levelIndex)
     {
         UpgradeCost[] costs = serverData.statsByLevel[levelIndex].upgradeCosts;
-        return costs == null || costs.Length == 0 ? null : costs[0];
+        return costs.Length == 0 ? null : costs[0];
     }
 }

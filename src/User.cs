@@ -91,7 +91,7 @@ public class User : Rocket
             m_shield.SetActive(m_shieldTimeLeft > 0);
         }
 
-        if (m_planet != null && m_rotateAroundPlanet)
+        if (m_rotateAroundPlanet)
         {
             // Turns about the planet's normal at m_turn radians a second: a positive angle turns
             // right.

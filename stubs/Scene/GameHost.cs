@@ -1,4 +1,4 @@
-// Stand-in for the phone's screen and touch: Program.Main builds the boot scene and drives it with typed commands (the console).
+// Stand-in for the phone's screen and touch: GameHost.Main builds the boot scene and drives it with typed commands (the console).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -101,7 +101,7 @@ namespace Scene
         /// </summary>
         private static void Tap(string rest)
         {
-            string[] parts = (rest ?? "").Split(' ', 2);
+            string[] parts = rest.Split(' ', 2);
             string target = parts[0];
             string arg = parts.Length > 1 ? parts[1] : null;
             int dot = target.LastIndexOf('.');

@@ -26,7 +26,7 @@ namespace Kanga
         /// <summary>
         /// GAME_SERVER_DATA, else the data copied beside the program.
         /// </summary>
-        internal static string DataFolder
+        private static string DataFolder
         {
             get
             {
