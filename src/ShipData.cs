@@ -1,4 +1,5 @@
 using Core.Utils;
+using Kanga.Market;
 using UnityEngine;
 using LevelStats = ApolloServerObjects.ShipData.LevelStats;
 using UpgradeCost = ApolloServerObjects.ShipData.LevelStats.UpgradeCost;
@@ -46,7 +47,13 @@ public class ShipData : ScriptableObject
 
     public int upgradeLevel
     {
-        get { return SaveDataManager.GetInt(UPGRADE_LEVEL_KEY + code, ownedFromStart ? 1 : 0); }
+        get
+        {
+            // A rocket whose first level is sold in the store has level 1 once bought, as nothing
+            // else raises it.
+            int level = SaveDataManager.GetInt(UPGRADE_LEVEL_KEY + code, ownedFromStart ? 1 : 0);
+            return level == 0 && FirstCost(0) == null && MonoSingleton<ProductManager>.Instance.HasBought(iapCode) ? 1 : level;
+        }
         set { SaveDataManager.SetInt(UPGRADE_LEVEL_KEY + code, value); }
     }
 
@@ -75,11 +82,12 @@ public class ShipData : ScriptableObject
     }
 
     /// <summary>
-    /// The first cost of the level held, the one paid last; null while locked.
+    /// The first cost of the level held, the one paid last; null while locked. A level with no
+    /// cost was bought in the store: its cost names the store product.
     /// </summary>
     public UpgradeCost upgradeCost
     {
-        get { return isLocked ? null : FirstCost(upgradeLevel - 1); }
+        get { return isLocked ? null : FirstCost(upgradeLevel - 1) ?? new UpgradeCost { relatedObjectType = iapCode, value = 1 }; }
     }
 
     public float currentStartCharge

@@ -61,6 +61,15 @@ namespace Game.Tests
             return ServerData;
         }
 
+        /// <summary>Sets one saved value, as the game's save would hold it.</summary>
+        public void Save(string key, int value)
+        {
+            string path = Path.Combine(DataDir, "playerprefs.json");
+            JObject prefs = JObject.Parse(File.ReadAllText(path));
+            prefs[key] = value;
+            File.WriteAllText(path, prefs.ToString());
+        }
+
         /// <summary>Changes one JSON file of this run's copy of the server's data.</summary>
         public void EditServerData(string file, Action<JToken> edit)
         {

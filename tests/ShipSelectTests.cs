@@ -95,6 +95,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PaidPurchaseUnlocksEquipsAndKeepsTheShip()
+        {
+            var run = new GameRun();
+            run.Play("wait 1");
+            run.Save("store_purchased_ship_one", 1);
+            string output = Ships(run, "tap IAPToUnlockWidget.OnIAPUnlockPressed", "show");
+
+            Assert.Contains("vehicle_upgrade currency_type=ship_one count=1 level_of_upgrade=1 max_level_of_upgrade=2 vehicle_id=rocket_iap", output);
+            string nova = Shows(Ships(run, "show"))[0][4];
+            Assert.DoesNotContain("PadlockObject", nova);
+            Assert.Contains("CostText: \"150\"\n        SelectButton: \"Selected\"", nova);
+        }
+
+        [Fact]
         public void BadgesShowWhatCoinsAfford()
         {
             string[][] shows = Shows(Ships(new GameRun(), COLLECT, COLLECT, COLLECT, "show", COLLECT, COLLECT, COLLECT, COLLECT, COLLECT, "show"));
@@ -163,6 +177,7 @@ namespace Game.Tests
             Assert.True(ship.HasMaxedUpgrades());
             Assert.Null(ship.nextUpgradeCost);
 
+            ApolloGameSettingsManager.Instance.GetGameSettings().iapProducts = new ApolloServerObjects.ApolloGameSettings.IAPProducts { ship1ProductID = "ship_one" };
             Assert.Null(Ship(false, 0).nextUpgradeCost);
         }
 

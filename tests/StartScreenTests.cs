@@ -15,14 +15,6 @@ namespace Game.Tests
     {
         private const string S = "tap StartScreen.";
 
-        private static void Save(GameRun run, string key, int value)
-        {
-            string path = Path.Combine(run.DataDir, "playerprefs.json");
-            JObject prefs = JObject.Parse(File.ReadAllText(path));
-            prefs[key] = value;
-            File.WriteAllText(path, prefs.ToString());
-        }
-
         private static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
 
         [Fact]
@@ -56,7 +48,7 @@ namespace Game.Tests
             var run = new GameRun();
             run.EditServerData("game.json", json => json["gameplaySettings"]["freeAsteriodPrize"] = false);
             run.Play("wait 0.1");
-            Save(run, "free_prizes_to_show", 2);
+            run.Save("free_prizes_to_show", 2);
             string output = run.Play("wait 0.1", S + "OnFreePrizeButtonPressed", "wait 3", "show",
                 S + "OnFreePrizeButtonPressed", "wait 9", "show");
 
@@ -90,7 +82,7 @@ namespace Game.Tests
             var run = new GameRun();
             run.Play("wait 0.1");
             string map = run.Play("wait 0.1", S + "PressedSettings", "show", S + "PressedMap", S + "PressedShip", "wait 1", "show");
-            Save(run, "store_purchased_no_ads", 1);
+            run.Save("store_purchased_no_ads", 1);
             string ships = run.Play("wait 0.1", "show", S + "PressedShip", "wait 1", "show");
 
             Assert.Contains("    Settings\n", map);

@@ -1,4 +1,4 @@
-// Stand-in for the framework's Kanga.Market and the app store: products priced from a small list; every purchase answers unpaid.
+// Stand-in for the framework's Kanga.Market and the app store: products priced from a small list; a purchase answers unpaid unless a test marked the product paid.
 using System;
 using System.Collections;
 using Core.Events;
@@ -46,6 +46,7 @@ namespace Kanga.Market
         }
 
         private const string PURCHASED_KEY = "store_purchased";
+        private const string BOUGHT_KEY = "store_bought";
         private const string NO_ADS_PRICE = "$2.99";
         private const string SHIP_ONE_PRICE = "$1.99";
         private const string SHIP_TWO_PRICE = "$4.99";
@@ -88,11 +89,16 @@ namespace Kanga.Market
             return null;
         }
 
-        // The stand-in store never takes a payment: it answers SUCCESS only for a product a test marked as bought.
+        // The stand-in store never takes a payment: it answers SUCCESS only for a product a test marked as paid, and keeps it as bought.
         public void BuyProduct(string id, Action<Product, PurchaseResult> callback)
         {
             Console.WriteLine("[store] purchase " + id);
-            callback(GetProduct(id), IsPurchased(id) ? PurchaseResult.SUCCESS : PurchaseResult.CANCELLED);
+            bool paid = IsPurchased(id);
+            if (paid)
+            {
+                SaveDataManager.SetBool(BOUGHT_KEY, id, true);
+            }
+            callback(GetProduct(id), paid ? PurchaseResult.SUCCESS : PurchaseResult.CANCELLED);
         }
 
         public void BuyNoAds(Action<Product, PurchaseResult> callback)
@@ -110,6 +116,11 @@ namespace Kanga.Market
         internal static void MarkPurchased(string productId)
         {
             SaveDataManager.SetBool(PURCHASED_KEY, productId, true);
+        }
+
+        public bool HasBought(string productId)
+        {
+            return !string.IsNullOrEmpty(productId) && SaveDataManager.GetBool(BOUGHT_KEY, productId, false);
         }
 
         private static bool IsPurchased(string productId)
