@@ -84,6 +84,8 @@ public class CoinWidget : BaseBehaviour
         {
             MonoSingleton<AudioManager>.Instance.Play(AudioClips.COINS_ADDED);
 
+            // A count-up still running stops here; the new one counts on from the label's value.
+            StopAllCoroutines();
             m_deltaCoins = newValue - m_value;
             DisplayDeltaCoins();
             if(m_shouldAnimateDeltaCoins)

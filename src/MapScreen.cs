@@ -152,9 +152,9 @@ public class MapScreen : UI.Screen
 
         //GetWorldToScreenRatio
         m_diff = Input.mousePosition.y - m_lastPointerPositionY;
-        // The ratios are measured once, on the first drag, from two screen points projected 21
-        // units in front of the camera.
-        if (s_worldToScreenRatio == -1)
+        // The ratios are measured once, on the first drag that moves vertically, from two screen
+        // points projected 21 units in front of the camera.
+        if (s_worldToScreenRatio == -1 && m_diff != 0)
         {
             Vector3 lastPointerWorldPosition = Camera.main.ScreenToWorldPoint(new Vector3(0, m_lastPointerPositionY, 21f));
             Vector3 currentPointerWorldPosition = Camera.main.ScreenToWorldPoint(new Vector3(0, Input.mousePosition.y, 21f));

@@ -56,6 +56,9 @@ public class PopupVideoForCoins : PopupBase
             MonoSingleton<AudioManager>.Instance.PlayOneShot(MENU_SELECT_SFX);
             m_anim.PlayAnimation(ANIM_REWARDOUT, CloseUnwatched);
             m_buttonPress = true;
+
+            // Logs the decline as "not now". Opening the prize logs "now" from OnAdFinished.
+            FreePrizeAnalytics(false);
         }
     }
 
@@ -67,10 +70,6 @@ public class PopupVideoForCoins : PopupBase
         m_adImage.SetActive(ShouldShowAds());
 
         m_cointext.text = amount.ToString();
-
-        // Logs "not now" as soon as the popup opens. Opening the prize later logs "now" as a
-        // second event.
-        FreePrizeAnalytics(false);
 
         // Without ads, both buttons are hidden and the prize opens by itself when the reveal
         // animation ends.

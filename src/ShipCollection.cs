@@ -42,9 +42,10 @@ public class ShipCollection : ScriptableObjectBase, ShipDataServer.IDelegate
     }
 
     /// <summary>
-    /// Needs at least one ship, every ship's serverData set, and a non-empty statsByLevel.
-    /// chargeSpeedLimits ends as the lowest first-level speed and the highest last-level speed; for
-    /// first levels 1.0 and 0.8 and last levels 2.0 and 2.5, that gives (0.8, 2.5).
+    /// Needs at least one ship, ships[0]'s serverData set, and non-empty statsByLevel; a ship the
+    /// server did not send counts for no limit. chargeSpeedLimits ends as the lowest first-level
+    /// speed and the highest last-level speed; for first levels 1.0 and 0.8 and last levels 2.0 and
+    /// 2.5, that gives (0.8, 2.5). chargeStartLimits is found the same way.
     /// </summary>
     void CalculateStatExtremes()
     {
@@ -55,6 +56,10 @@ public class ShipCollection : ScriptableObjectBase, ShipDataServer.IDelegate
         chargeStartLimits.y = stats[stats.Length-1].startCharge;
         for (int i = 1; i < ships.Count; i++)
         {
+            if (ships[i].serverData == null)
+            {
+                continue;
+            }
             stats = ships[i].serverData.statsByLevel;
             if(stats[0].chargeSpeed < chargeSpeedLimits.x)
             {
@@ -64,11 +69,11 @@ public class ShipCollection : ScriptableObjectBase, ShipDataServer.IDelegate
             {
                 chargeSpeedLimits.y = stats[stats.Length - 1].chargeSpeed;
             }
-            if (stats[0].startCharge > chargeStartLimits.x)
+            if (stats[0].startCharge < chargeStartLimits.x)
             {
                 chargeStartLimits.x = stats[0].startCharge;
             }
-            if (stats[stats.Length - 1].startCharge < chargeStartLimits.y)
+            if (stats[stats.Length - 1].startCharge > chargeStartLimits.y)
             {
                 chargeStartLimits.y = stats[stats.Length-1].startCharge;
             }
@@ -106,7 +111,7 @@ public class ShipCollection : ScriptableObjectBase, ShipDataServer.IDelegate
         ShipData equippedShip = GetEquippedShip();
         for (int i = 0; i < ships.Count; i++)
         {
-            if(ships[i].nextUpgradeCost != null && ships[i].nextUpgradeCost.relatedObjectType == "currency")
+            if(ships[i].serverData != null && ships[i].nextUpgradeCost != null && ships[i].nextUpgradeCost.relatedObjectType == "currency")
             {
                 //can afford upgrade->add notification
                 if(amount >= ships[i].nextUpgradeCost.value && !ships[i].HasMaxedUpgrades())
@@ -211,8 +216,7 @@ public class ShipCollection : ScriptableObjectBase, ShipDataServer.IDelegate
                 }
             }
         }
-        // Runs after the merge, so every ship must have serverData by now. The cache callback and
-        // the fresh response each trigger this.
+        // Runs after the merge. The cache callback and the fresh response each trigger this.
         CalculateStatExtremes();
     }
 

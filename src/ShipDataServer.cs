@@ -60,6 +60,7 @@ public class ShipDataServer : BaseServer
     }
     public void GetShipsFailedCallback(Hashtable error)
     {
+        m_delegate.GetShipsFail(error);
     }
     /// <summary>
     /// A cache hit and a fresh response both reach GetShipsSuccess, so the delegate may process

@@ -206,7 +206,7 @@ public class ShipSelectScreen : UI.Screen
         }
 
         m_nextCellIndex = Mathf.Min(m_nextCellIndex + 1, m_instantiatedCells.Count - 1);
-        float targetX = Mathf.Clamp(m_targetPosition.x - (m_cellSize + m_spacing), -((m_ships.ships.Count - 1) * (m_cellSize + m_spacing)), 0);
+        float targetX = Mathf.Clamp(m_targetPosition.x - (m_cellSize + m_spacing), -((m_instantiatedCells.Count - 1) * (m_cellSize + m_spacing)), 0);
         m_targetPosition = new Vector2(targetX, m_rectToMove.anchoredPosition.y);
         MonoSingleton<AudioManager>.Instance.Play(AudioClips.ROCKET_NAVIGATION);
     }

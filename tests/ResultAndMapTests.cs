@@ -56,6 +56,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CoinWidgetCountsOnFromTheLabelWhenTheBalanceChangesWhileCounting()
+        {
+            // The combo mission pays 50 on the start screen; the free prize pays 1.5 s after its press.
+            string[] shown = Play(6, NOT_NOW + HOME + "|tap StartScreen.OnFreePrizeButtonPressed|wait 2|show|wait 4|show");
+            int Coins(string show) => int.Parse(System.Text.RegularExpressions.Regex.Match(show, "ValueText: \"(\\d+)\"").Groups[1].Value);
+            True(Coins(shown[1]) < Coins(shown[2]));
+        }
+
+        [Fact]
         public void XPBarFollowsEachPayment()
         {
             string[] shown = Play(6, "show|" + NOT_NOW + AGAIN + "|show");
@@ -209,6 +218,26 @@ namespace Game.Tests
                 Equal((scroll, passed), ((float)Get(map, "m_scroll"), moved));
             }
             GameEvents.MapDragged -= dragged;
+        }
+
+        [Fact]
+        public void AFirstDragWithNoVerticalMoveLeavesTheRatioForTheNextDrag()
+        {
+            var map = new GameObject().AddComponent<MapScreen>();
+            if (Camera.main == null) new GameObject { tag = "MainCamera" }.AddComponent<Camera>();
+            Set(typeof(MapScreen), "s_worldToScreenRatio", -1f);
+            Set(map, "m_scroll", 50f);
+            float moved = 0f;
+            Action<float, float> dragged = (world, canvas) => moved = world;
+            GameEvents.MapDragged += dragged;
+            Input.mousePosition = new Vector3(0f, 500f, 0f);
+            map.OnPointerDown();
+            map.OnDragDelegate();
+            Input.mousePosition = new Vector3(0f, 490f, 0f);
+            map.OnDragDelegate();
+            GameEvents.MapDragged -= dragged;
+            Set(typeof(MapScreen), "s_worldToScreenRatio", -1f);
+            False(float.IsNaN(moved) || moved == 0f);
         }
 
         [Fact]

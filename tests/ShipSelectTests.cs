@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Core.Audio;
 using Core.Notifications;
 using Core.Utils;
 using Kanga.Market;
@@ -179,6 +181,42 @@ namespace Game.Tests
 
             ApolloGameSettingsManager.Instance.GetGameSettings().iapProducts = new ApolloServerObjects.ApolloGameSettings.IAPProducts { ship1ProductID = "ship_one" };
             Assert.Null(Ship(false, 0).nextUpgradeCost);
+        }
+
+        [Fact]
+        public void StatLimitsSpanEveryServedShipAndSkipTheUnserved()
+        {
+            ShipData basic = Ship(true), wide = Ship(false), unserved = Ship(false);
+            wide.serverData.statsByLevel = new[] { Level(0.05f, 150), Level(0.4f, 0) };
+            unserved.serverData = null;
+            var collection = ScriptableObject.CreateInstance<ShipCollection>();
+            collection.ships = new[] { basic, wide, unserved }.ToList();
+            typeof(ShipCollection).GetMethod("CalculateStatExtremes", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(collection, null);
+            collection.RefreshShipNotifications(false);
+            Assert.Equal((new Vector2(0.05f, 0.4f), new Vector2(0.05f, 0.4f)), (collection.chargeStartLimits, collection.chargeSpeedLimits));
+        }
+
+        [Fact]
+        public void RightStopsAtTheLastCellWhenAShipHasNone()
+        {
+            const BindingFlags ANY = BindingFlags.NonPublic | BindingFlags.Instance;
+            FieldInfo clips = typeof(AudioManager).GetField("m_clips", ANY);
+            if (clips.GetValue(AudioManager.Instance) == null) clips.SetValue(AudioManager.Instance, Enumerable.Range(0, 40).Select(i => new AudioClip { length = 1f }).ToList());
+            var go = new GameObject();
+            go.SetActive(false);
+            var screen = go.AddComponent<ShipSelectScreen>();
+            var collection = ScriptableObject.CreateInstance<ShipCollection>();
+            collection.ships = new ShipData[4].ToList();
+            Action<string, object> set = (name, value) => typeof(ShipSelectScreen).GetField(name, ANY).SetValue(screen, value);
+            set("m_ships", collection);
+            set("m_slideTransition", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f)));
+            set("m_rectToMove", new GameObject("Cells", typeof(RectTransform)).GetComponent<RectTransform>());
+            set("m_instantiatedCells", new ShipCell[3].ToList());
+            set("m_rightArrow", new GameObject());
+            screen.MoveRight();
+            screen.MoveRight();
+            screen.MoveRight();
+            Assert.Equal(-2100f, ((Vector2)typeof(ShipSelectScreen).GetField("m_targetPosition", ANY).GetValue(screen)).x);
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace Game.Tests
             Assert.Contains("FreePrize:", After(first, "show"));
             Assert.Contains("[ads] rewarded video", After(output, "tap"));
             Assert.DoesNotContain("FreePrize:", After(output, "show"));
-            Assert.Equal(2, Regex.Matches(output, "next_option=not now\n").Count);
+            Assert.DoesNotContain("next_option=not now", output);
             var paid = Regex.Matches(output, @"amount=(\d+) \S+ next_option=now\n").Select(m => int.Parse(m.Groups[1].Value));
             Assert.All(paid, amount => Assert.InRange(amount, 50, 99));
             Assert.Contains("ValueText: \"" + paid.Sum() + "\"", After(output, "show"));

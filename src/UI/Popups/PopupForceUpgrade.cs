@@ -12,7 +12,7 @@ namespace UI.Popups
 		{
 			base.Awake();
 
-			Dispatcher.SendEvent("forced_upgrade_popup", "game_edition_version", "1.0.6.1318");
+			Dispatcher.SendEvent("forced_upgrade_popup", "game_edition_version", Application.version);
 		}
 
 		public void OnUpgradePressed()
