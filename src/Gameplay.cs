@@ -97,7 +97,7 @@ public class Gameplay : MonoSingleton<Gameplay>
     private void ExplosionRequest(Vector3 position, Quaternion rotation)
     {
         Instantiate(m_explosionModel, position, rotation);
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.SFX_EXPLOSION, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.SFX_EXPLOSION, AudioChannels.CHANNEL_SFX);
     }
 
     protected override void OnDestroy()
@@ -313,7 +313,7 @@ public class Gameplay : MonoSingleton<Gameplay>
         Flare flare = Instantiate(m_flarePrefab, spawnPosition, spawnRotation);
 
         float flareSpeed = FLARE_SPEED;
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.FLARES_ACTIVATED, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.FLARES_ACTIVATED, AudioChannels.CHANNEL_SFX);
         flare.Configure(m_currentPlanet, flareSpeed);
 
         // Flare i diverts enemy i. Enemies beyond the flare count keep their target.
@@ -338,7 +338,7 @@ public class Gameplay : MonoSingleton<Gameplay>
         scale = Mathf.Max(SLOMO_MIN_TIME_SCALE, scale);
         if (scale < m_lowestRequestedTimeScale)
         {
-            MonoSingleton<AudioManager>.Instance.Play(AudioClips.SLOW_MOTION, 3);
+            MonoSingleton<AudioManager>.Instance.Play(AudioClips.SLOW_MOTION, AudioChannels.CHANNEL_SLOWDOWNSFX);
             m_lowestRequestedTimeScale = scale;
         }
     }
@@ -359,12 +359,12 @@ public class Gameplay : MonoSingleton<Gameplay>
             m_lowestRequestedTimeScale = 1f;
         }
 
-        AudioChannel audioChannel = MonoSingleton<AudioManager>.Instance.GetChannel(3);
+        AudioChannel audioChannel = MonoSingleton<AudioManager>.Instance.GetChannel(AudioChannels.CHANNEL_SLOWDOWNSFX);
         AudioSource audioSource = audioChannel.GetAudioSource();
-        // Channel 3 carries the slow-motion sound. It stops once normal speed is back.
+        // The slow-motion sound stops once normal speed is back.
         if (Time.timeScale == 1f && audioSource.isPlaying)
         {
-            MonoSingleton<AudioManager>.Instance.Stop(3);
+            MonoSingleton<AudioManager>.Instance.Stop(AudioChannels.CHANNEL_SLOWDOWNSFX);
         }
     }
 

@@ -35,7 +35,7 @@ public class NukeBlast : BaseBehaviour
         // about 1.17 s.
         m_lifeSpan = KILL_PORTION / m_uvScrollSpeed;
         m_lifeTime = 0;
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.NUKE, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.NUKE, AudioChannels.CHANNEL_SFX);
     }
 
     /// <summary>

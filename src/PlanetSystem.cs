@@ -210,7 +210,7 @@ public class PlanetSystem : BaseBehaviour
     {
         SendTravelAnalytics(planet);
         SetPlanet(planet);
-        MonoSingleton<AudioManager>.Instance.Play(AudioClips.PLANET_SWAP, 2);
+        MonoSingleton<AudioManager>.Instance.Play(AudioClips.PLANET_SWAP, AudioChannels.CHANNEL_SFX);
         SaveDataManager.SetInt("currentPlanet", planet.Index);
         SaveDataManager.SetBool("PlanetVisited", planet.Index.ToString(), true);
     }

@@ -229,7 +229,7 @@ public class ShipCell : BaseBehaviour
 
     public void OnSelectShipPressed()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ROCKET_SELECTED, 2, 1f);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ROCKET_SELECTED, AudioChannels.CHANNEL_SFX, 1f);
         SelectShip();
     }
 

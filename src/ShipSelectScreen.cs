@@ -213,7 +213,7 @@ public class ShipSelectScreen : UI.Screen
 
     public void Back()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.NAV_BACK, 2, 1f);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.NAV_BACK, AudioChannels.CHANNEL_SFX, 1f);
         ApolloScreenManager.ReplaceScreen(ScreenID.START_SCREEN, false);
     }
 }

@@ -116,7 +116,7 @@ public class StartScreen : global::UI.Screen
         // The short delay holds back the sound and coins until the next frames.
         yield return new WaitForSeconds(MISSION_REWARD_DELAY);
 
-        AudioManager.Instance.Play(AudioClips.MISSION_COMPLETE, 2, 0, true, false, null);
+        AudioManager.Instance.Play(AudioClips.MISSION_COMPLETE, AudioChannels.CHANNEL_SFX, 0, true, false, null);
         MutationHistoryManager.Instance.DoBankTransaction("coin", amount, "Quest reward");
     }
     protected override void Start()
@@ -159,7 +159,7 @@ public class StartScreen : global::UI.Screen
         {
             AdsManager.Instance.TryToShowInterstitial("interstitial_play", () =>
             {
-                AudioManager.Instance.PlayOneShot(AudioClips.CLICK_IN, 2, 1);
+                AudioManager.Instance.PlayOneShot(AudioClips.CLICK_IN, AudioChannels.CHANNEL_SFX, 1);
                 // WaitAndGoGame runs when the outro animation completes.
                 m_uiAnimator.PlayAnimation(ANIM_OUTRO, WaitAndGoGame, 0);
                 m_tappedAnywhere = true;
@@ -187,7 +187,7 @@ public class StartScreen : global::UI.Screen
     {
         if (!m_tappedAnywhere)
         {
-            AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2, 1);
+            AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, AudioChannels.CHANNEL_SFX, 1);
             // The flag is set before the outro, so repeat presses during the animation are
             // ignored.
             m_tappedAnywhere = true;
@@ -199,7 +199,7 @@ public class StartScreen : global::UI.Screen
 	public void PressedSettings()
 	{
         // Settings opens over this screen, so the navigation flag is left alone.
-        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2, 1);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, AudioChannels.CHANNEL_SFX, 1);
         m_settings.SetActive(true);
 	}
 
@@ -207,7 +207,7 @@ public class StartScreen : global::UI.Screen
 	{
 		if (!m_tappedAnywhere)
 		{
-            AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2, 1);
+            AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, AudioChannels.CHANNEL_SFX, 1);
             m_tappedAnywhere = true;
 			m_uiAnimator.PlayAnimation(ANIM_OUTRO, WaitAndGoShop, 0);
 			GameEvents.SendNavigateToShipSelectEvent();
@@ -233,7 +233,7 @@ public class StartScreen : global::UI.Screen
 
     public void OnNoAdsPressed()
     {
-        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2, 1);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, AudioChannels.CHANNEL_SFX, 1);
         // With no connection, the popup is shown and neither the event nor the purchase is sent.
         bool connected = Application.internetReachability != NetworkReachability.NotReachable;
         if (!connected)

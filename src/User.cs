@@ -80,7 +80,7 @@ public class User : Rocket
     {
         m_shieldTimeLeft = seconds;
         m_shield.SetActive(true);
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.SHIELD_ACTIVATED, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.SHIELD_ACTIVATED, AudioChannels.CHANNEL_SFX);
     }
 
     protected override void Update()
