@@ -199,14 +199,12 @@ public class Gameplay : MonoSingleton<Gameplay>
 
     private Quaternion GetRandomSpawnRotationForEnemy()
     {
-        Quaternion q = Quaternion.Euler(new Vector3()
+        return Quaternion.Euler(new Vector3()
         {
             x = UnityEngine.Random.Range(0, 360),
             y = UnityEngine.Random.Range(0, 360),
             z = UnityEngine.Random.Range(0, 360)
         });
-
-        return q;
     }
 
     private void SpawnRocket()
@@ -237,7 +235,7 @@ public class Gameplay : MonoSingleton<Gameplay>
 
         // These fallbacks apply only when no speed tiers are configured: speed 1.5 to 1.6, turn 2
         // to 7.
-        float missileSpeed = 1.5f + UnityEngine.Random.value * SLOMO_MIN_TIME_SCALE;
+        float missileSpeed = 1.5f + UnityEngine.Random.value * 0.1f;
         float missileTurnSpeed = 2f + UnityEngine.Random.value * 5f;
 
         if (settings != null && settings.gameplaySettings != null && settings.gameplaySettings.enemySpeeds != null && settings.gameplaySettings.enemySpeeds.Length > 0)
@@ -308,13 +306,12 @@ public class Gameplay : MonoSingleton<Gameplay>
         Vector3 pivotDirection = m_currentPlanet.transform.position - spawnPosition;
         // Flares fan out from 90 degrees around the axis toward the planet. With three flares the
         // angles are 90, 180 and 270. The formula needs at least two flares.
-        Quaternion rotOffset = Quaternion.AngleAxis((90f) + ((FLARE_SPREAD_DEGREES / (totalNumberOfFlares - 1)) * n), pivotDirection);
+        Quaternion rotOffset = Quaternion.AngleAxis(90f + ((FLARE_SPREAD_DEGREES / (totalNumberOfFlares - 1)) * n), pivotDirection);
         Quaternion spawnRotation = rotOffset * Quaternion.Euler(oldRotation);
         Flare flare = Instantiate(m_flarePrefab, spawnPosition, spawnRotation);
 
-        float flareSpeed = FLARE_SPEED;
         MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.FLARES_ACTIVATED, AudioChannels.CHANNEL_SFX);
-        flare.Configure(m_currentPlanet, flareSpeed);
+        flare.Configure(m_currentPlanet, FLARE_SPEED);
 
         // Flare i diverts enemy i. Enemies beyond the flare count keep their target.
         if (n < NumberOfEnemies)

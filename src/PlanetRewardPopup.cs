@@ -43,7 +43,7 @@ public class PlanetRewardPopup : PopupBase
         base.Awake();
         // The XP level is one higher than the planet index: level 3 selects planet index 2.
         m_planetIndex = MonoSingleton<XPManager>.Instance.GetLevel() - 1;
-        m_planetNameText.text = TextManager.Get(PlanetSystem.CurrentInstance.GetPlanetName((m_planetIndex)));
+        m_planetNameText.text = TextManager.Get(PlanetSystem.CurrentInstance.GetPlanetName(m_planetIndex));
         m_multiplierText.text = "x" + PlanetSystem.CurrentInstance.GetPlanetScoreMultiplier(m_planetIndex);
 
         var planet = Instantiate(m_data.GetPlanetModel(m_planetIndex), m_planetContainer, false);
@@ -96,7 +96,6 @@ public class PlanetRewardPopup : PopupBase
     private bool ShouldShowAds()
     {
         ApolloServerObjects.ApolloGameSettings gameSettings = ApolloGameSettingsManager.Instance.GetGameSettings();
-        var planet = PlanetSystem.CurrentInstance.GetCurrentPlanet().Index;
         // A video is needed only when travel-by-video is enabled and the ad-removal purchase does
         // not make travel free.
         var show = !(Kanga.Market.ProductManager.Instance.HasPurchasedNoAds() && gameSettings.gameplaySettings.noAdsGivesFreePlanetTravel);

@@ -74,8 +74,7 @@ public class PlanetSystem : BaseBehaviour
     public bool EverVisited(int planetIndex)
     {
         // One saved flag per planet index, false if never saved.
-        bool everVisited = SaveDataManager.GetBool("PlanetVisited", planetIndex.ToString(), false);
-        return everVisited;
+        return SaveDataManager.GetBool("PlanetVisited", planetIndex.ToString(), false);
     }
 
     private void NavigateToMapFinished()
