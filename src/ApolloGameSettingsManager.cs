@@ -26,10 +26,10 @@ public class ApolloGameSettingsManager : GameSettingsManager
         m_gameSettings = new ApolloServerObjects.ApolloGameSettings();
 
         AdEvents.RewardAdShown += UpdateLastRewardAdTime;
-        AdEvents.InterstitialAdShown += UpdateLastInterstialAdTime;
+        AdEvents.InterstitialAdShown += UpdateLastInterstitialAdTime;
         // Cross-promotion ads share the interstitial timestamp, so they also restart the global
         // interstitial cooldown.
-        AdEvents.CrossPromotionAdShown += UpdateLastInterstialAdTime;
+        AdEvents.CrossPromotionAdShown += UpdateLastInterstitialAdTime;
     }
 
     public new ApolloServerObjects.ApolloGameSettings GetGameSettings()
@@ -75,17 +75,17 @@ public class ApolloGameSettingsManager : GameSettingsManager
     /// Epoch milliseconds. Both start at 0, so currentTime minus 0 is huge and neither cooldown
     /// blocks the first interstitial of a session. Only the start delays do.
     /// </summary>
-    static long m_timeSinceLastRewardAd = 0;
-    static long m_timeSinceLastInterstitial;
+    static long s_lastRewardAdTime = 0;
+    static long s_lastInterstitialTime;
 
-    private void UpdateLastInterstialAdTime()
+    private void UpdateLastInterstitialAdTime()
     {
-        m_timeSinceLastInterstitial = Core.Utils.Date.GetEpochTimeMills();
+        s_lastInterstitialTime = Core.Utils.Date.GetEpochTimeMills();
     }
 
     public static void UpdateLastRewardAdTime()
     {
-        m_timeSinceLastRewardAd = Core.Utils.Date.GetEpochTimeMills();
+        s_lastRewardAdTime = Core.Utils.Date.GetEpochTimeMills();
     }
 
     public static bool CanShowAnyInterstitial()
@@ -104,11 +104,11 @@ public class ApolloGameSettingsManager : GameSettingsManager
             (numOfBoots > 1 || currentRealTime > adSettings.firstTimeInterstitialStartDelay);
         
         // Comparisons are strict, so elapsed time equal to the cooldown still blocks.
-        bool rewardAdCooldownPassed = currentTime - m_timeSinceLastRewardAd > adSettings.rewardAdInterstitialCooldown;
+        bool rewardAdCooldownPassed = currentTime - s_lastRewardAdTime > adSettings.rewardAdInterstitialCooldown;
 
-        bool globalfCoolDownPassed = currentTime - m_timeSinceLastInterstitial > adSettings.interstitialGlobalCoolDown;
+        bool globalCoolDownPassed = currentTime - s_lastInterstitialTime > adSettings.interstitialGlobalCoolDown;
 
-        return startDelayPassed && rewardAdCooldownPassed && globalfCoolDownPassed;
+        return startDelayPassed && rewardAdCooldownPassed && globalCoolDownPassed;
     }
 
     /// <summary>

@@ -14,11 +14,11 @@ public class GiveRemainingXPButton : MonoBehaviour
     public void Configure()
     {
         var gameSettings = ApolloGameSettingsManager.Instance.GetGameSettings();
-        var doesQuickXPButton = gameSettings.gameplaySettings.showXPButton;
-        var getNextLevel = MonoSingleton<Core.XP.XPManager>.Instance.WillLevelUp(gameSettings.xpSystemSettings.videoForLevelUpXPRange);
+        var showXPButton = gameSettings.gameplaySettings.showXPButton;
+        var willLevelUp = MonoSingleton<Core.XP.XPManager>.Instance.WillLevelUp(gameSettings.xpSystemSettings.videoForLevelUpXPRange);
         var isMaxLevelReached = MonoSingleton<Core.XP.XPManager>.Instance.GetLevel() >= PlanetSystem.CurrentInstance.GetPlanetCount();
 
-        m_videoForXPButton.SetActive(doesQuickXPButton && getNextLevel && !isMaxLevelReached);
+        m_videoForXPButton.SetActive(showXPButton && willLevelUp && !isMaxLevelReached);
     }
 
     public void GiveRemainingXP()

@@ -92,17 +92,17 @@ public class MapScreen : UI.Screen
 
     private void CreateUIWidgets()
     {
-        float xpLeftToLevelUp = MonoSingleton<Core.XP.XPManager>.Instance.GetNextLevelXPForLevel();
+        float nextLevelXP = MonoSingleton<Core.XP.XPManager>.Instance.GetNextLevelXPForLevel();
         float xp = MonoSingleton<Core.XP.XPManager>.Instance.GetXP();
         int level = MonoSingleton<Core.XP.XPManager>.Instance.GetLevel();
         // XP divided by GetNextLevelXPForLevel(). For example, 150 / 300 gives a fill of 0.5.
-        float fillAmmount = xp / xpLeftToLevelUp;
+        float fillAmount = xp / nextLevelXP;
         PlanetWidget.ResetValues();
 
         for (int i = 0; i < PlanetSystem.CurrentInstance.GetPlanetCount(); i++)
         {
             PlanetWidget planet = Instantiate(m_planetWidgetModel, m_planetWidgetContainer);
-            planet.Configure(i, level, fillAmmount, this);
+            planet.Configure(i, level, fillAmount, this);
         }
     }
 

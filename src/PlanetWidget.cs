@@ -213,7 +213,7 @@ public class PlanetWidget : BaseBehaviour
 
             // The end of the line nearest the previous planet. Dots are placed from here back
             // toward this marker.
-            var dcp = middle + direction * 0.5f * s_worldLineSize;
+            var lineEnd = middle + direction * 0.5f * s_worldLineSize;
 
             for (int i = 0; i < m_dots.Length; i++)
             {
@@ -222,7 +222,7 @@ public class PlanetWidget : BaseBehaviour
                 var p = (i + 1) / (float)(m_dots.Length + 1);
                 var dot = m_dots[i];
 
-                dot.transform.position = dcp - direction * (p * s_worldLineSize);
+                dot.transform.position = lineEnd - direction * (p * s_worldLineSize);
                 dot.transform.localScale = new Vector3(right ? -1 : 1, 1, 1);
 
 
@@ -248,8 +248,8 @@ public class PlanetWidget : BaseBehaviour
                 m_progressLine.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, s_canvasLineSize * levelProgress);
                 m_navigationLine.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, s_canvasLineSize * (1 - levelProgress));
 
-                m_progressLine.transform.position = dcp - direction * (levelProgress * 0.5f * s_worldLineSize);
-                m_navigationLine.transform.position = dcp - direction * (levelProgress * s_worldLineSize) - direction * ((1 - levelProgress) * 0.5f * s_worldLineSize);
+                m_progressLine.transform.position = lineEnd - direction * (levelProgress * 0.5f * s_worldLineSize);
+                m_navigationLine.transform.position = lineEnd - direction * (levelProgress * s_worldLineSize) - direction * ((1 - levelProgress) * 0.5f * s_worldLineSize);
 
                 for (int i = 0; i < m_dots.Length; i++)
                 {

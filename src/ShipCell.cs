@@ -52,7 +52,7 @@ public class ShipCell : BaseBehaviour
     /// Shared by every cell. Each Configure call overwrites it and SelectShip updates it, so all
     /// cells compare against the same equipped title.
     /// </summary>
-    private static string s_equipedShipTitle;
+    private static string s_equippedShipTitle;
     private Material m_originalMaterial;
     
     [Header("Powerup Data")]
@@ -91,10 +91,10 @@ public class ShipCell : BaseBehaviour
         SetValues();
     }
 
-    public void Configure(ShipData ship, ShipCollection shipCollection, int spacing, string equpedShipTitle)
+    public void Configure(ShipData ship, ShipCollection shipCollection, int spacing, string equippedShipTitle)
     {
         m_ship = ship;
-        s_equipedShipTitle = equpedShipTitle;
+        s_equippedShipTitle = equippedShipTitle;
         m_shipCollection = shipCollection;
 
         m_title.text = TextManager.Get(m_ship.title);
@@ -151,7 +151,7 @@ public class ShipCell : BaseBehaviour
 
     public bool IsSelected()
     {
-        return s_equipedShipTitle == m_ship.title;
+        return s_equippedShipTitle == m_ship.title;
     }
 
     public void SetValues()
@@ -190,7 +190,7 @@ public class ShipCell : BaseBehaviour
         value = Mathf.InverseLerp(m_shipCollection.chargeSpeedLimits.x, m_shipCollection.chargeSpeedLimits.y, m_ship.currentChargeSpeed);
         m_chargeSpeed.Configure(m_statsCurve.Evaluate(value));
 
-        bool isSelected = s_equipedShipTitle == m_ship.title;
+        bool isSelected = s_equippedShipTitle == m_ship.title;
         m_selectedBorder.SetActive(isSelected);
 
         m_selectButton.interactable = !isSelected;
@@ -238,7 +238,7 @@ public class ShipCell : BaseBehaviour
         SaveDataManager.SetString("equipped_ship", m_ship.title);
         // The static title must be set before the event is raised, because every cell's handler
         // and the screen's handler redraw from it.
-        s_equipedShipTitle = m_ship.title;
+        s_equippedShipTitle = m_ship.title;
                 
         UIEvents.SendItemEquipped(null);
     }

@@ -61,7 +61,7 @@ public class ShipSelectScreen : UI.Screen
         m_instantiatedCells.Clear();
 
         m_rectToMove = m_shipContainer.transform as RectTransform;
-        string equipedShip = m_ships.GetEquippedShip().title;
+        string equippedShip = m_ships.GetEquippedShip().title;
 
         m_shipContainer.spacing = m_spacing;
         RectTransform thisRect = GetComponent<RectTransform>();
@@ -78,7 +78,7 @@ public class ShipSelectScreen : UI.Screen
                 // Ships without server data are skipped, so a cell's index can differ from its
                 // ship's index in m_ships.ships.
                 ShipCell shipCell = Instantiate(m_shipCellPrefab, m_shipContainer.transform, false);
-                shipCell.Configure(m_ships.ships[i], m_ships, m_cellSize, equipedShip);
+                shipCell.Configure(m_ships.ships[i], m_ships, m_cellSize, equippedShip);
                 // Puts each cell straight into its end state: full size for the equipped ship,
                 // shrunk for the others.
                 shipCell.VisualTransition(shipCell.IsSelected(), 1f);

@@ -281,8 +281,8 @@ public class StartScreen : global::UI.Screen
         //Show Free Coin Video
         PopupVideoForCoins popupVideo = PopupBase.ShowPopup<PopupVideoForCoins>("Prefabs/PopUps/PopUpVideoForCoins", ReturnFromCoinVideo);
         // The int overload excludes the max: a min of 10 and max of 20 gives 10 to 19.
-        int cost = UnityEngine.Random.Range(gameSettings.gameplaySettings.asteriodMinReward, gameSettings.gameplaySettings.asteriodMaxReward);
-        popupVideo.Configure(cost, "homeScreen", false);
+        int amount = UnityEngine.Random.Range(gameSettings.gameplaySettings.asteriodMinReward, gameSettings.gameplaySettings.asteriodMaxReward);
+        popupVideo.Configure(amount, "homeScreen", false);
     }
 
     private void OnAdFinished(AdsManager.VideoResult result)
