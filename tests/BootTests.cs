@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 2: the game boots from ApolloBootstrap, first and later boots, and ends.</summary>
+    /// <summary>The game boots from ApolloBootstrap, first and later boots, and ends.</summary>
     public class BootTests
     {
         [Fact]

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issues 4 and 5: a run and its powerups.</summary>
+    /// <summary>A run and its powerups.</summary>
     public class GameplayTests
     {
         // The tutorial ends at 1.1 s; seed 7: two missiles meet at 8.5 s, one hits the user at 9.5 s.
@@ -135,7 +135,7 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>The rules under issues 4 and 5.</summary>
+    /// <summary>The rules of a run and its powerups.</summary>
     [Collection("static")]
     public class GameplayRuleTests : IDisposable
     {

@@ -12,7 +12,7 @@ using static Xunit.Assert;
 
 namespace Game.Tests
 {
-    /// <summary>Issues 6 and 8 through the console: a run's pay, XP and planet reward; the map and travel.</summary>
+    /// <summary>Through the console: a run's pay, XP and planet reward; the map and travel.</summary>
     public class ResultAndMapTests
     {
         const string BOOM = "tap GameScreen.RocketExplodedTest", END = "tap GameScreen.GameOverTest|wait 2|tap OneMoreChanceWidget.OnNoThanksPressed|wait 1";

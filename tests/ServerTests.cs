@@ -10,7 +10,7 @@ using Doc = ApolloServerObjects.ShipData;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 3: the game's data comes from the stand-in server.</summary>
+    /// <summary>The game's data comes from the stand-in server.</summary>
     public class ServerTests
     {
         [Fact]

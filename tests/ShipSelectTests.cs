@@ -13,7 +13,7 @@ using UpgradeCost = ApolloServerObjects.ShipData.LevelStats.UpgradeCost;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 9: ship select, from the start screen's ship button.</summary>
+    /// <summary>Ship select, from the start screen's ship button.</summary>
     public class ShipSelectTests
     {
         private const string COLLECT = "tap CollectCoinWidget.CollectCoins";
@@ -139,7 +139,7 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>Issue 9: the ship level and notification rules.</summary>
+    /// <summary>The ship level and notification rules.</summary>
     [Collection("static")]
     public class ShipRuleTests
     {

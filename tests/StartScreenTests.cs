@@ -10,7 +10,7 @@ using Ads = ApolloServerObjects.ApolloGameSettings.AdSettings;
 
 namespace Game.Tests
 {
-    /// <summary>Issues 7 and 10: the start screen's buttons and the platform callbacks.</summary>
+    /// <summary>The start screen's buttons and the platform callbacks.</summary>
     public class StartScreenTests
     {
         private const string S = "tap StartScreen.";
@@ -139,7 +139,7 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>Issue 7: the interstitial gate.</summary>
+    /// <summary>The interstitial gate.</summary>
     [Collection("static")]
     public class InterstitialGateTests
     {
