@@ -8,7 +8,7 @@ namespace Core.Utils
     {
         public static void TakeCanvasSnapshot(Vector2 viewportPoint, Action<Texture2D> onCaptured, float scale)
         {
-            onCaptured(new Texture2D((int)(1080 * scale), (int)(1920 * scale)));
+            onCaptured(new Texture2D((int)(Screen.width * scale), (int)(Screen.height * scale)));
         }
     }
 }
