@@ -34,7 +34,7 @@ namespace Game.Tests
         }
 
         // Real ms to the game over.
-        static long Time(GameRun run, params string[] then) => long.Parse(Regex.Match(string.Concat(Play(run, then)), "stats .* time=(\\d+)").Groups[1].Value);
+        static long TimePlayed(GameRun run, params string[] then) => long.Parse(Regex.Match(string.Concat(Play(run, then)), "stats .* time=(\\d+)").Groups[1].Value);
 
         static void Has(string text, params string[] parts) => Array.ForEach(parts, p => Assert.Contains(p, text));
         static void Not(string text, params string[] parts) => Array.ForEach(parts, p => Assert.DoesNotContain(p, text));
@@ -57,7 +57,7 @@ namespace Game.Tests
         {
             string[] o = Play(new GameRun(), "wait 7.6", "show");
             Has(o[1], "Score: \"2\"", "BestScore: \"2\"", "ComboMeter: \"x3\"");
-            Assert.NotEqual(Time(new GameRun(), "down LeftTouchArea", "wait 7"), Time(new GameRun(), "down RightTouchArea", "wait 7"));
+            Assert.NotEqual(TimePlayed(new GameRun(), "down LeftTouchArea", "wait 7"), TimePlayed(new GameRun(), "down RightTouchArea", "wait 7"));
         }
 
         [Fact]
@@ -94,7 +94,7 @@ namespace Game.Tests
         [Fact]
         public void SlowMotionNearAHitStretchesTheRun()
         {
-            Assert.True(Time(new GameRun(), "wait 10") > Time(Edit("game.json", json => json.Replace("DownMultiplier\": 1", "DownMultiplier\": 10")), "wait 10"));
+            Assert.True(TimePlayed(new GameRun(), "wait 10") > TimePlayed(Edit("game.json", json => json.Replace("DownMultiplier\": 1", "DownMultiplier\": 10")), "wait 10"));
         }
 
         [Fact]
@@ -150,15 +150,15 @@ namespace Game.Tests
         public GameplayRuleTests() => Set(ApolloGameSettingsManager.Instance, "m_gameSettings", m_settings);
         public void Dispose() => Set(ApolloGameSettingsManager.Instance, "m_gameSettings", m_oldSettings);
 
-        static FieldInfo F(object target, string name)
+        static FieldInfo Field(object target, string name)
         {
             Type t = target.GetType();
             while (t.GetField(name, ANY) == null) t = t.BaseType;
             return t.GetField(name, ANY);
         }
 
-        static object Get(object target, string name) => F(target, name).GetValue(target);
-        static void Set(object target, string name, object value) => F(target, name).SetValue(target, value);
+        static object Get(object target, string name) => Field(target, name).GetValue(target);
+        static void Set(object target, string name, object value) => Field(target, name).SetValue(target, value);
         static object Call(object target, string method) => target.GetType().GetMethod(method, ANY).Invoke(target, null);
 
         static T Asleep<T>(params string[] with) where T : Component
@@ -244,7 +244,7 @@ namespace Game.Tests
         {
             var audio = MonoSingleton<AudioManager>.Instance;
             if (Get(audio, "m_clips") == null) Set(audio, "m_clips", Enumerable.Range(0, 40).Select(i => new AudioClip { length = 1f }).ToList());
-            AudioSource channel = audio.GetChannel(3).GetAudioSource();
+            AudioSource channel = audio.GetChannel(AudioChannels.CHANNEL_SLOWDOWNSFX).GetAudioSource();
             Gameplay gameplay = Asleep<Gameplay>();
             Application.internetReachability = NetworkReachability.NotReachable;
             Array.ForEach(new[] { 0.5f, 0.05f, 0.8f }, gameplay.RequestTimeScale);

@@ -153,11 +153,11 @@ namespace Game.Tests
         public void Dispose() => Set(ApolloGameSettingsManager.Instance, "m_gameSettings", m_old);
 
         // A field of the object; of a Type, a static one.
-        static FieldInfo F(object target, string name) => (target as Type ?? target.GetType()).GetField(name, ANY);
+        static FieldInfo Field(object target, string name) => (target as Type ?? target.GetType()).GetField(name, ANY);
 
-        static object Get(object target, string name) => F(target, name).GetValue(target is Type ? null : target);
+        static object Get(object target, string name) => Field(target, name).GetValue(target is Type ? null : target);
 
-        static void Set(object target, string name, object value) => F(target, name).SetValue(target is Type ? null : target, value);
+        static void Set(object target, string name, object value) => Field(target, name).SetValue(target is Type ? null : target, value);
 
         static XPManager SetXP(int level, int xp)
         {
@@ -269,8 +269,8 @@ namespace Game.Tests
                 }
                 Set(widget, "m_planetSystemData", data);
                 widget.Configure(index, level, 0.5f, null);
-                string T(string name) => ((Text)Get(widget, name)).text;
-                Equal(shown, $"{T("m_nameText")} {T("m_multiplierText")} {T("m_bestText")} {((Button)Get(widget, "m_button")).interactable} {((GameObject)Get(widget, "m_known")).activeSelf}");
+                string TextOf(string name) => ((Text)Get(widget, name)).text;
+                Equal(shown, $"{TextOf("m_nameText")} {TextOf("m_multiplierText")} {TextOf("m_bestText")} {((Button)Get(widget, "m_button")).interactable} {((GameObject)Get(widget, "m_known")).activeSelf}");
             }
         }
     }

@@ -6,14 +6,14 @@ using Core;
 using Core.Events;
 using Newtonsoft.Json.Linq;
 using Xunit;
-using Ads = ApolloServerObjects.ApolloGameSettings.AdSettings;
+using AdSettings = ApolloServerObjects.ApolloGameSettings.AdSettings;
 
 namespace Game.Tests
 {
     /// <summary>The start screen's buttons and the platform callbacks.</summary>
     public class StartScreenTests
     {
-        private const string S = "tap StartScreen.";
+        private const string TAP_START = "tap StartScreen.";
 
         private static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command));
 
@@ -23,7 +23,7 @@ namespace Game.Tests
             var run = new GameRun();
             run.EditServerData("game.json", json => json["adSettings"]["interstitialGlobalCoolDown"] = -1);
             run.Play("wait 0.1");
-            string output = run.Play("wait 31", S + "TapAnywherePressed", S + "TapAnywherePressed", "wait 1", "show");
+            string output = run.Play("wait 31", TAP_START + "TapAnywherePressed", TAP_START + "TapAnywherePressed", "wait 1", "show");
 
             Assert.Single(Regex.Matches(output, "interstitial_play"));
             Assert.Contains("  GameScreen", After(output, "show"));
@@ -34,7 +34,7 @@ namespace Game.Tests
         {
             var run = new GameRun();
             run.Play("wait 0.1");
-            string output = run.Play("wait 0.1", S + "OnNoAdsPressed", "offline", S + "OnNoAdsPressed", "show");
+            string output = run.Play("wait 0.1", TAP_START + "OnNoAdsPressed", "offline", TAP_START + "OnNoAdsPressed", "show");
 
             Assert.Contains("[analytics] no_ads_pressed location=home\n[store] purchase no_ads", output);
             Assert.Single(Regex.Matches(output, "no_ads_pressed"));
@@ -49,8 +49,8 @@ namespace Game.Tests
             run.EditServerData("game.json", json => json["gameplaySettings"]["freeAsteriodPrize"] = false);
             run.Play("wait 0.1");
             run.Save("free_prizes_to_show", 2);
-            string output = run.Play("wait 0.1", S + "OnFreePrizeButtonPressed", "wait 3", "show",
-                S + "OnFreePrizeButtonPressed", "wait 9", "show");
+            string output = run.Play("wait 0.1", TAP_START + "OnFreePrizeButtonPressed", "wait 3", "show",
+                TAP_START + "OnFreePrizeButtonPressed", "wait 9", "show");
 
             string first = output.Substring(0, output.LastIndexOf("> tap"));
             Assert.DoesNotContain("[ads]", first);
@@ -81,9 +81,9 @@ namespace Game.Tests
         {
             var run = new GameRun();
             run.Play("wait 0.1");
-            string map = run.Play("wait 0.1", S + "PressedSettings", "show", S + "PressedMap", S + "PressedShip", "wait 1", "show");
+            string map = run.Play("wait 0.1", TAP_START + "PressedSettings", "show", TAP_START + "PressedMap", TAP_START + "PressedShip", "wait 1", "show");
             run.Save("store_purchased_no_ads", 1);
-            string ships = run.Play("wait 0.1", "show", S + "PressedShip", "wait 1", "show");
+            string ships = run.Play("wait 0.1", "show", TAP_START + "PressedShip", "wait 1", "show");
 
             Assert.Contains("    Settings\n", map);
             Assert.Contains("MapScreen", After(map, "show"));
@@ -130,7 +130,7 @@ namespace Game.Tests
             var run = new GameRun();
             run.EditServerData("game.json", json => json["iapProducts"] = JObject.Parse("{\"noAdsProductID\":\"remove_ads\",\"ship1ProductID\":\"nova\"}"));
             run.Play("wait 0.1");
-            string output = run.Play("wait 0.1", S + "OnNoAdsPressed", S + "PressedShip", "wait 1",
+            string output = run.Play("wait 0.1", TAP_START + "OnNoAdsPressed", TAP_START + "PressedShip", "wait 1",
                 "tap IAPToUnlockWidget.OnIAPUnlockPressed", "show");
 
             Assert.Contains("[store] purchase remove_ads", output);
@@ -150,7 +150,7 @@ namespace Game.Tests
             return ApolloGameSettingsManager.CanShowInterstitialAtLocation(location);
         }
 
-        private static Ads.InterstitialLocation Location(string location, bool canShow) => new Ads.InterstitialLocation { location = location, canShow = canShow };
+        private static AdSettings.InterstitialLocation Location(string location, bool canShow) => new AdSettings.InterstitialLocation { location = location, canShow = canShow };
 
         /// <summary>Both ads shown long ago, as if never: no cooldown holds.</summary>
         private static void Forget()
@@ -163,7 +163,7 @@ namespace Game.Tests
         public void StartDelaysCooldownsAndLocations()
         {
             double real = UnityEngine.Time.s_real;
-            ApolloGameSettingsManager.Instance.GetGameSettings().adSettings = new Ads
+            ApolloGameSettingsManager.Instance.GetGameSettings().adSettings = new AdSettings
             {
                 interstitialStartDelay = 30000, firstTimeInterstitialStartDelay = 120000,
                 interstitialGlobalCoolDown = 60000, rewardAdInterstitialCooldown = 30000,
